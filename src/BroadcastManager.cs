@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives whether a rule check evaluated true.
+/// </summary>
+public delegate void WMRuleResultsFunc(bool result);

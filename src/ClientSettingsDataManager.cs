@@ -1,0 +1,47 @@
+using System;
+using UnityEngine;
+using System.Collections;
+
+public class ClientSettingsDataManager
+{
+    public static Hashtable settings;
+
+    public static bool inited = false;
+
+    public static ClientSettingsInitedDelegate ClientSettingsInited = null;
+
+    public static void StartUp()
+    {
+        // The fetch waits until the API has loaded. Each StartUp call adds another handler.
+        NetworkManager.LoadedAPI += InitData;
+    }
+
+    /// <summary>
+    /// On success this stores the settings, sets inited and raises ClientSettingsInited. On an
+    /// error or an unparseable reply, none of this happens.
+    /// </summary>
+    public static void InitData()
+    {
+        var request = new HTTP.Request("get", NetworkManager.GetAPIURL("clientsettings", null));
+        request.Send( ( HTTP.Request request1 ) =>
+        {
+            if (NetworkManager.Singleton.NetworkError(request1, false))
+            {
+                return;
+            }
+
+            settings = request1.response.Object;
+
+            if (settings == null)
+            {
+                Debug.LogWarning("Could not parse client settings!");
+                return;
+            }
+
+            inited = true;
+
+            if (ClientSettingsInited != null)
+                ClientSettingsInited();
+        } );
+    }
+}

@@ -1,0 +1,4 @@
+internal static class Constants
+{
+	public const int MaxMessages = 100;
+}

@@ -1,0 +1,40 @@
+/// <summary>
+/// Track numbers run in per-area blocks of five, so inserting one shifts every later value. For
+/// example, Sandy_Ambient is 7 and Open_Ambient is 12.
+/// </summary>
+public enum PelranoAudioTracks
+{
+	Intro = 0,
+	Surf,
+	Reef_Ambient,
+	Reef_DeepWater,
+	Reef_Light,
+	Reef_Predator,
+	Reef_Reef,
+	Sandy_Ambient,
+	Sandy_DeepWater,
+	Sandy_Light,
+	Sandy_Predator,
+	Sandy_Reef,
+	Open_Ambient,
+	Open_DeepWater,
+	Open_Light,
+	Open_Predator,
+	Open_Reef,
+	Cliff_Ambient,
+	Cliff_DeepWater,
+	Cliff_Light,
+	Cliff_Predator,
+	Cliff_Reef,
+	MyGallery_Ambient,
+	Garden_Ambient,
+	DarkDepths_Ambient,
+	Seychelles_Ambient,
+	Prochloro_Ambient,
+	Kelp_Ambient,
+	BlueWhale_Ambient,
+	ScreenSaver01,
+	ScreenSaver02,
+	ScreenSaver03,
+	ScreenSaver04,
+}

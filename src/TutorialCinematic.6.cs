@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised when the tutorial starts.
+/// </summary>
+public delegate void TutorialStartDelegate();

@@ -1,0 +1,4 @@
+/// <summary>
+/// Starts the tutorial for a guest, with no arguments.
+/// </summary>
+public delegate void StartTutorialGuestDelegate();

@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised when the tutorial finishes.
+/// </summary>
+public delegate void TutorialFinishDelegate();

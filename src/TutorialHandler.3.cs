@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised when tutorial content has loaded.
+/// </summary>
+public delegate void TutorialLoadDelegate();

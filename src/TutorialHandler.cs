@@ -1,0 +1,4 @@
+/// <summary>
+/// General tutorial callback without arguments.
+/// </summary>
+public delegate void TutorialDelegate();

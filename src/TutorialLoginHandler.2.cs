@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised when the login tutorial starts.
+/// </summary>
+public delegate void TutorialLoginStartDelegate();

@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised when the login tutorial has loaded.
+/// </summary>
+public delegate void TutorialLoginLoadDelegate();

@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised after the whale donation panel is destroyed.
+/// </summary>
+public delegate void WhaleDonationPanelDestroyedDelegate();

@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised after the tutorial panel has been destroyed.
+/// </summary>
+public delegate void TutorialPanelDestroyedDelegate();

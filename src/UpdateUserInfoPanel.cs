@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised after the user-info update panel is destroyed.
+/// </summary>
+public delegate void UpdateUserInfoPanelDestroyedDelegate();
