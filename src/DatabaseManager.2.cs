@@ -8,6 +8,11 @@ using System.Runtime.CompilerServices;
 public class DatabaseManager
 {
 	private static Log log = Log.GetLog(typeof(DatabaseManager).FullName);
+
+	// The whale's sphere, and two special spheres whose ids no catalogue sphere uses.
+	public const int JALAPAGOS_SPHERE_ID = 15;
+	public const int INSPIRATION_SPHERE_ID = 11;
+	public const int CRITTER_TANK_SPHERE_ID = 12;
 	
 	public static ClientCritterDelegate ClientCritterArrived = null;
 	public static ClientCritterDelegate ClientCritterLeft = null;

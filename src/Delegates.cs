@@ -119,14 +119,16 @@ public enum CollectionSetType {
 public enum CollectionDelegateCalling {
 	SetDataLocal,
 	AllItemDataLocal,
-	AllItemObjectsLocal
+	AllItemObjectsLocal,
+	NewDataRetrieved
 }
 
 public enum ErrorResolutionType
 {
 	Restart,
 	Continue,
-	Quit
+	Quit,
+	Retry
 }
 
 public enum EventStreamType

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public delegate void FeedPanelDestroyedDelegate();
 /// <summary>
 /// Scrolling strip of follower avatars, flags and nicknames. Rows scroll up by
 /// feedGroupAnimYBuffer; once a full row has passed, the top row's messages are dropped and their

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-public delegate void GUIFirstDiveInPromptDestroyedDelegate();
 /// <summary>
 /// A welcome box for guests with guest, sign-up and login buttons. The choice is acted on only
 /// after the fade-out ends.

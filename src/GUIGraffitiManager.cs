@@ -4232,7 +4232,6 @@ public class GUIGraffitiManager : GUIManagerBase
 		else
 		{
 			singleton.isVariantPurchased = true;
-			singleton.AutoNamePurchasedFish();
 		}
 		
 		MainMenuClose(false);
@@ -4263,7 +4262,6 @@ public class GUIGraffitiManager : GUIManagerBase
 		variantChosentonameFromSetURL = variantImageURL;
 		
 		isVariantPurchased = true;
-		AutoNamePurchasedFish();
 	}
 	
 	//////////////////

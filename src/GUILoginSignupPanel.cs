@@ -4,13 +4,9 @@ using System.Collections;
 using Boomlagoon.JSON;
 
 
-public delegate void GUILoginSignupPanelDestroyedDelegate ();
 
-public delegate void GUILoginSignupPanelForTutorialDestroyedDelegate ();
 
-public delegate void GUILoginSignupPanelExitTutorialEarlyDelegate ();
 
-public delegate void CompleteLoginTutorialPreviouslyCompletedDelegate ();
 
 public class GUILoginSignupPanel : GUIManagerBase
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using UWK;
 
-public delegate void FacebookInvitesSentDelegate();
 
 public class JSBridge
 {

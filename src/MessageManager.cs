@@ -74,6 +74,7 @@ public class MessageManager : MonoBehaviour {
 
 	void Awake ()
 	{
+		MessageDisplayManager.InitOnAwake();
 	}
 	
 	void Start () 
@@ -235,6 +236,9 @@ public class MessageManager : MonoBehaviour {
 		log.Trace("ALL MESSAGES LOADED!");
 		reloadingUserData = false;
 		NetworkManager.Singleton.CheckForNewConnections();
+		// Drawing and the gift poll start once, when the first user's messages are in.
+		if( !MessageDisplayManager.isMessageDisplayManagerActive )
+			MessageDisplayManager.ActivateMessageDisplayManager();
 	}
 	
 	public static void MessageLoadingCompleted()
@@ -832,9 +836,8 @@ public class MessageManager : MonoBehaviour {
 		singleton.viewingCurrentMessageArray = true;
 		bool messageSet = false;
 		MessageObjectBase lastObjectsChecked = null;
-		// The outer loop repeats while the last entry enumerated is flagged, calling OnRemoval on
-		// it each time. It stops as soon as that last entry is unflagged or the dictionary is
-		// empty.
+		// The outer loop repeats while the matched entry (or, with no match, the last entry) is
+		// flagged and has this ID, calling OnRemoval on it each time.
 		while (!messageSet)
 		{
 			lastObjectsChecked = null;
@@ -850,10 +853,11 @@ public class MessageManager : MonoBehaviour {
 						// mark for deletion so that in OnNext call has chance to find out we're in the process of going away
 						lastObjectsChecked.isMessageBeingRemoved = true;
 						log.Trace("MESSAGE REMOVED!!!! = " + messageID);
+						break;
 					}
 				}
 			}
-			if (lastObjectsChecked != null && lastObjectsChecked.isMessageBeingRemoved) {
+			if (lastObjectsChecked != null && lastObjectsChecked.isMessageBeingRemoved && lastObjectsChecked.MessageInfo.ID == messageID) {
 				lastObjectsChecked.OnRemoval();
 			} else {
 				messageSet = true;

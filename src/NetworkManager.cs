@@ -11,15 +11,6 @@ using ElneDex;
 using Debug = UnityEngine.Debug;
 
 
-public delegate void SingleUserReceivedFunc(int user_id, UserData ud);
-public delegate void SingleVariantReceivedFunc(int variant_id, string json);
-public delegate void VariantsReceivedFunc(string json);
-public delegate void LoadMessages(JSONObject messages);
-public delegate void TwoTexturesReceivedFunc(Texture ret_texture1, Texture ret_texture2);
-public delegate void Texture2DReceivedFunc(Texture ret);
-public delegate void JSONReceivedFunc(JSONObject ret);
-public delegate void ItemVariantsReceivedFunc(int item_id, string json);
-public delegate void LoadBundleReceivedFunc(AssetBundle asset_bundle, System.Object arg1, System.Object arg2, System.Object arg3);
 
 public class NetworkManager : MonoBehaviour
 {
@@ -317,7 +308,7 @@ public class NetworkManager : MonoBehaviour
 		GoogleAnalytics.Init(GoogleAnalyticsTrackingCode, domain);
 	}
 	
-	public bool NetworkError(string error, string url, bool required)
+	public bool NetworkError(string error, string url, bool required = false)
 	{
 		if (error != null) {
 			if (required) {
@@ -335,7 +326,7 @@ public class NetworkManager : MonoBehaviour
 		if (response.status >= 200 && response.status < 400) { return false; }
 		return NetworkError(response.status + ": " + response.Text, response.request.uri.ToString(), required);
 	}
-	public bool NetworkError(Request request, bool required)
+	public bool NetworkError(Request request, bool required = false)
 	{
 		if (request.exception != null) {
 			return NetworkError(request.exception.ToString(), request.uri.ToString(), required);

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using PieceType = BoardPieceController.PieceType;
 
 // define callback func for when AJAX data successfully loaded from server
-public delegate void SideMessagesLoadedDelegate();
 
 /// <summary>
 /// Loads side message templates from the server, queues copies of them, and draws the active ones

@@ -1,0 +1,173 @@
+// Part of the engine stand-in (UnityEngine is not rebuilt here): assets. Nothing is rendered or
+// played, so textures keep only their size, and what a scene or the Resources folder would hold is
+// a blank placeholder named after what was asked for.
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+
+		// Reads the size from a PNG or JPEG header; other bytes give false, as the engine does.
+		public bool LoadImage(byte[] data)
+		{
+			if (data == null || data.Length < 24)
+				return false;
+			if (data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
+			{
+				width = BigEndian(data, 16, 4);
+				height = BigEndian(data, 20, 4);
+				return true;
+			}
+			if (data[0] != 0xFF || data[1] != 0xD8)
+				return false;
+			for (int i = 2; i + 9 < data.Length;)
+			{
+				if (data[i] != 0xFF) { i++; continue; }
+				byte marker = data[i + 1];
+				if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+				{
+					height = BigEndian(data, i + 5, 2);
+					width = BigEndian(data, i + 7, 2);
+					return true;
+				}
+				i += 2 + BigEndian(data, i + 2, 2);
+			}
+			return false;
+		}
+
+		static int BigEndian(byte[] data, int at, int count)
+		{
+			int value = 0;
+			for (int i = 0; i < count; i++)
+				value = (value << 8) | data[at + i];
+			return value;
+		}
+
+		// A blank (transparent) PNG of the texture's size.
+		public byte[] EncodeToPNG()
+		{
+			MemoryStream png = new MemoryStream();
+			png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
+			byte[] header = new byte[13];
+			Put(header, 0, width);
+			Put(header, 4, height);
+			header[8] = 8;
+			header[9] = 6;
+			Chunk(png, "IHDR", header);
+			MemoryStream pixels = new MemoryStream();
+			using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Optimal, true))
+				z.Write(new byte[(width * 4 + 1) * height]);
+			Chunk(png, "IDAT", pixels.ToArray());
+			Chunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		static void Put(byte[] to, int at, int value)
+		{
+			for (int i = 0; i < 4; i++)
+				to[at + i] = (byte)(value >> (24 - 8 * i));
+		}
+
+		static void Chunk(Stream png, string type, byte[] data)
+		{
+			byte[] buffer = new byte[data.Length + 12];
+			Put(buffer, 0, data.Length);
+			for (int i = 0; i < 4; i++)
+				buffer[4 + i] = (byte)type[i];
+			data.CopyTo(buffer, 8);
+			uint crc = 0xFFFFFFFF;
+			for (int i = 4; i < data.Length + 8; i++)
+			{
+				crc ^= buffer[i];
+				for (int k = 0; k < 8; k++)
+					crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+			Put(buffer, data.Length + 8, (int)~crc);
+			png.Write(buffer);
+		}
+	}
+
+	public class Material : Object
+	{
+		public Color color = Color.white;
+	}
+
+	public class Font : Object { }
+
+	public class AudioClip : Object { }
+
+	public class AssetBundle : Object
+	{
+		public Object mainAsset;
+		public void Unload(bool unloadAllLoadedObjects) { if (unloadAllLoadedObjects) mainAsset = null; }
+	}
+
+	public class GUITexture : Behaviour
+	{
+		public Texture texture;
+		public Color color = Color.white;
+	}
+
+	public class GUIText : Behaviour
+	{
+		public string text = "";
+		public Material material = new Material();
+	}
+
+	public static class Resources
+	{
+		// Without a type, a name ending in "Skin" gives a GUISkin and any other a Texture2D.
+		public static Object Load(string path)
+		{
+			return Load(path, path.EndsWith("Skin", StringComparison.OrdinalIgnoreCase) ? typeof(GUISkin) : typeof(Texture2D));
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			return (Object)Placeholders.Make(systemTypeInstance, path);
+		}
+	}
+
+	// Blank assets, and the Inspector references a scene would have set on a component.
+	static class Placeholders
+	{
+		static readonly Type[] assetTypes = { typeof(GUISkin), typeof(GUIStyle), typeof(Texture), typeof(Font), typeof(Material), typeof(AudioClip) };
+
+		internal static object Make(Type type, string name)
+		{
+			if (type == typeof(GUIStyle))
+				return new GUIStyle { name = name };
+			if (typeof(Texture).IsAssignableFrom(type))
+				return new Texture2D(64, 64) { name = name };
+			Object made = (Object)Activator.CreateInstance(type, true);
+			made.name = name;
+			return made;
+		}
+
+		static bool IsAsset(Type type) { return Array.Exists(assetTypes, t => t.IsAssignableFrom(type)); }
+
+		internal static void FillInspectorFields(Component component)
+		{
+			foreach (FieldInfo f in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (f.GetValue(component) != null)
+					continue;
+				if (IsAsset(f.FieldType))
+					f.SetValue(component, Make(f.FieldType, f.Name));
+				else if (f.FieldType.IsArray && IsAsset(f.FieldType.GetElementType()))
+					f.SetValue(component, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+			}
+		}
+	}
+}

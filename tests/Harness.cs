@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using StandInServer;
+
+// One game for a test: the server stand-in in-process on a free loopback port, and the Player
+// run as a user runs it, one process a start, with its own PlayerPrefs file kept between starts.
+public class Game : IDisposable
+{
+	public GameServer Server;
+	public int Port;
+	public string PrefsFile;
+	public Dictionary<string, string> Settings = new Dictionary<string, string>();
+	string folder;
+
+	public Game(bool withServer = true)
+	{
+		folder = Path.Combine(Path.GetTempPath(), "ocean-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		PrefsFile = Path.Combine(folder, "playerprefs.json");
+		Server = new GameServer(Path.Combine(AppContext.BaseDirectory, "data"));
+		Port = withServer ? Server.Start(0) : FreePort();
+	}
+
+	static int FreePort()
+	{
+		var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+
+	// Starts the Player, types the commands into it and gives back all that it printed.
+	public string Play(params string[] commands)
+	{
+		var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\"")
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+			UseShellExecute = false, WorkingDirectory = folder
+		};
+		info.Environment["BLU_GRAFFITI_SERVER"] = "local";
+		info.Environment["BLU_LOCAL_SERVER"] = "http://127.0.0.1:" + Port;
+		info.Environment["BLU_SOCIAL_SERVER"] = "http://127.0.0.1:" + Port;
+		info.Environment["BLU_PLAYERPREFS"] = PrefsFile;
+		foreach (var setting in Settings)
+			info.Environment[setting.Key] = setting.Value;
+		using (var process = Process.Start(info))
+		{
+			var error = process.StandardError.ReadToEndAsync();
+			var output = process.StandardOutput.ReadToEndAsync();
+			foreach (string command in commands)
+				process.StandardInput.WriteLine(command);
+			process.StandardInput.WriteLine("quit");
+			process.StandardInput.Close();
+			if (!process.WaitForExit(240000))
+				process.Kill(true);
+			return output.Result + error.Result;
+		}
+	}
+
+	public void Dispose()
+	{
+		Server.Stop();
+		try { Directory.Delete(folder, true); } catch (IOException) { }
+	}
+}
