@@ -9,5 +9,5 @@ dotnet stubs/server/bin/Debug/net10.0/Server.dll "$PORT" > server.log 2>&1 &
 SERVER=$!
 trap 'kill $SERVER' EXIT
 sleep 1
-BLU_GRAFFITI_SERVER=local BLU_LOCAL_SERVER="http://127.0.0.1:$PORT" BLU_SOCIAL_SERVER="http://127.0.0.1:$PORT" \
+BLU_GRAFFITI_SERVER=local BLU_LOCAL_SERVER="http://127.0.0.1:$PORT" BLU_SOCIAL_SERVER="http://127.0.0.1:$PORT" BLU_EXTERNAL_IP_SERVER="http://127.0.0.1:$PORT/ip/" \
 	dotnet stubs/Player/bin/Debug/net10.0/Player.dll

@@ -12,6 +12,9 @@ public class Facebook
 	private static GameObject facebookAuthObject = null;
 	private static Action<bool> authCallback = null;
 
+	// the social site's API; the setting points it elsewhere (the server stand-in)
+	private static string graphURL = Environment.GetEnvironmentVariable("BLU_SOCIAL_SERVER") ?? "https://graph.facebook.com";
+
 	/// <summary>
 	/// Fails on a transport exception or when the response carries an "error" field. The error
 	/// message is logged only if present.
@@ -52,7 +55,7 @@ public class Facebook
 		param.AddField("description", "ElneDex is the ocean on the web!");
 		param.AddField("message", message);
 		
-		HTTP.Request postRequest = new HTTP.Request("POST", "https://graph.facebook.com/me/feed?access_token=" + UserManager.MyUser.facebooktoken, param);
+		HTTP.Request postRequest = new HTTP.Request("POST", graphURL + "/me/feed?access_token=" + UserManager.MyUser.facebooktoken, param);
 		// The caller's callback runs first for every outcome, failures included. SharedPost fires
 		// only after a successful response with a non-null body.
 		postRequest.Send((request) => {
@@ -83,7 +86,7 @@ public class Facebook
 		param.AddField("message", message);
 		param.AddBinaryData("source", photoData, "ElneDex.png");
 		
-		HTTP.Request postRequest = new HTTP.Request("POST", "https://graph.facebook.com/me/photos?access_token=" + UserManager.MyUser.facebooktoken, param);
+		HTTP.Request postRequest = new HTTP.Request("POST", graphURL + "/me/photos?access_token=" + UserManager.MyUser.facebooktoken, param);
 		// Same order as SharePost: the callback always runs, and SharedPhoto only on success.
 		postRequest.Send((request) => {
 			if (callback != null)

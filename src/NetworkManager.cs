@@ -1722,6 +1722,7 @@ public class NetworkManager : MonoBehaviour
 	public void LogIpAddress()
 	{
 		string url = "http://api.externalip.net/ip/";
+		url = System.Environment.GetEnvironmentVariable("BLU_EXTERNAL_IP_SERVER") ?? url;
 		Request ip_request = new Request ("get", url);
 		ip_request.Send(delegate(Request request) {
 			if (NetworkError(request, false)) {

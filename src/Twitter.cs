@@ -52,7 +52,7 @@ public class Twitter
 			
 			// A null message becomes empty. The message is escaped and then wrapped in literal
 			// quote characters.
-			popup.LoadURL("http://twitter.com/home?status=\"" + Uri.EscapeDataString(message ?? "") + "\"");
+			popup.LoadURL((Environment.GetEnvironmentVariable("BLU_SOCIAL_SERVER") ?? "http://twitter.com") + "/home?status=\"" + Uri.EscapeDataString(message ?? "") + "\"");
 		};
 	}
 }

@@ -43,7 +43,9 @@ public class Game : IDisposable
 		info.Environment["BLU_GRAFFITI_SERVER"] = "local";
 		info.Environment["BLU_LOCAL_SERVER"] = "http://127.0.0.1:" + Port;
 		info.Environment["BLU_SOCIAL_SERVER"] = "http://127.0.0.1:" + Port;
+		info.Environment["BLU_EXTERNAL_IP_SERVER"] = "http://127.0.0.1:" + Port + "/ip/";
 		info.Environment["BLU_PLAYERPREFS"] = PrefsFile;
+		info.Environment["HOME"] = folder;
 		foreach (var setting in Settings)
 			info.Environment[setting.Key] = setting.Value;
 		using (var process = Process.Start(info))

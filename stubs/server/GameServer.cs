@@ -517,6 +517,7 @@ namespace StandInServer
 				SocialPosts.Add(post);
 				return Json(new JsonObject { ["id"] = "post_" + SocialPosts.Count, ["post_id"] = "post_" + SocialPosts.Count });
 			});
+			Route("GET", "/ip/", (r, m) => new Reply { Type = "text/plain", Data = Encoding.UTF8.GetBytes(r.Http.RemoteEndPoint.Address.ToString()) });
 			Route("GET", "/home", (r, m) => Page("Social site", "<p>Share your status:</p><p>" + WebUtility.HtmlEncode(r.Q("status") ?? "") + "</p>"));
 			Route("GET", "/api/1\\.0/Social/Auth", (r, m) => Page("Sign in to the social site", "<p>Scope: " + WebUtility.HtmlEncode(r.Q("scope") ?? "")
 				+ "</p><button onclick=\"Unity.FacebookGrantedPermission()\">Allow</button> <button onclick=\"Unity.FacebookDeniedPermission()\">Deny</button>"));
