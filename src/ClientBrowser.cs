@@ -6,7 +6,7 @@ public static class ClientBrowser
 	public static void OpenLink(string sUrl)
 	{
 		try {
-			Process.Start(sUrl);
+			UnityEngine.Application.OpenURL(sUrl);
 		}
 		catch (Exception firstChanceException) {
 			// A Win32Exception, matched by exact type name, is swallowed. Any other failure

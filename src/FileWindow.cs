@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using UnityEngine;
 
@@ -21,8 +22,15 @@ public class FileWindow : MonoBehaviour
 		path = folder == null ? string.Empty : folder;
 	}
 
+	// A system dialog answers on a later frame, after the caller has subscribed to the result.
 	void OpenFileWindow()
 	{
+		StartCoroutine(Choose());
+	}
+
+	IEnumerator Choose()
+	{
+		yield return null;
 		string chosen = Environment.GetEnvironmentVariable("BLU_FILE_WINDOW_PATH");
 		if (!string.IsNullOrEmpty(chosen) && File.Exists(chosen) && !IsImage(chosen))
 		{
@@ -36,7 +44,7 @@ public class FileWindow : MonoBehaviour
 		{
 			log.Info("File window canceled" + (string.IsNullOrEmpty(chosen) ? string.Empty : ": no file " + chosen));
 			gameObject.SendMessage("FileWindowCanceled");
-			return;
+			yield break;
 		}
 		log.Info("File window: " + chosen);
 		gameObject.SendMessage("OpenFile", chosen);

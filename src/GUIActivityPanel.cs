@@ -35,15 +35,11 @@ public class GUIActivityPanel : MonoBehaviour
 		singleton = this;
 	}
 
-	void Start()
-	{
-		// The public feed is polled from the first user load on.
-		FeedsManager feeds = FeedsManager.Instance;
-	}
-
 	public static void UpdateConnectionState(int status)
 	{
 		connectionState = status;
+		// the lost-connection image shows while the status poll fails
+		GUIMasterManager.StaticNetworkFailureInicator(status == (int)PingStatus.Failed);
 	}
 
 	public static void DrawActivityPanel()
@@ -106,6 +102,7 @@ public class GUIActivityPanel : MonoBehaviour
 				}
 				Texture2D img = new Texture2D(28, 28);
 				img.LoadImage(request.response.bytes);
+				img.name = url;
 				avatarCache[avatar_url] = img;
 				fakeAvatarList.Add(img);
 			});

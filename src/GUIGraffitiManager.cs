@@ -1440,7 +1440,7 @@ public class GUIGraffitiManager : GUIManagerBase
 	
 	public static void OpenSignupPanel()
 	{
-		PanelManager.ShowPanel("Signup");
+		GUIStateManager.OpenSignUp();
 		CloseSettingsRollout();
 		
 		singleton.toggleInventoryMenu = false;

@@ -234,9 +234,9 @@ public class GUIInvitePanel : GUIManagerBase {
     emailLabelStyle = GUISkinRef.FindStyle("txt-email");
     okStyle = GUISkinRef.FindStyle("ok");
     
-    // The invite step starts when the update-user-info panel reports that it has been destroyed.
+    // The invite step starts when the tutorial pages panel reports that it has been destroyed.
     // The Facebook invite callback also marks an invite as sent.
-    GUIUpdateUserInfoPanel.Singleton.UpdateUserInfoPanelDestroyed += StartDrawingInvitePanel;
+    GUITutorialPanel.Singleton.TutorialPanelDestroyed += StartDrawingInvitePanel;
     JSBridge.FacebookInvitesSent += InvitesSent;
 
     // The fader starts fully transparent so that nothing shows before _StartDrawingInvitePanel
@@ -280,9 +280,9 @@ public class GUIInvitePanel : GUIManagerBase {
     // click area is removed, drawing stops and InvitePanelDestroyed fires, so the panel stays
     // drawn and blocks clicks while it fades.
     TimingManager.setTimeout(2f, () => {
-      // Unsubscribing stops a later UpdateUserInfoPanelDestroyed event from opening this panel
+      // Unsubscribing stops a later TutorialPanelDestroyed event from opening this panel
       // again.
-      GUIUpdateUserInfoPanel.Singleton.UpdateUserInfoPanelDestroyed -= StartDrawingInvitePanel;
+      GUITutorialPanel.Singleton.TutorialPanelDestroyed -= StartDrawingInvitePanel;
       // The area is removed by the same panelRect that was added at start, so panelRect must not
       // change while the panel is shown.
       AgentInteractionManager.Singleton.clickValidator.RemoveArea(panelRect);

@@ -389,10 +389,6 @@ public class GUILoginSignupPanel : GUIManagerBase
 			GUIFirstDiveInPrompt.StartTutorialLogin -= StartDrawingLoginPanel;
 			GUIFirstDiveInPrompt.StartTutorialSignup -= StartDrawingSignupPanel;
 			
-			MessageManager.Singleton.NewAccountLoginComplete -= LoginCompleted;
-			MessageManager.Singleton.NewAccountLoginComplete -= SignupCompleted;
-			MessageManager.Singleton.NewAccountLoginComplete -= FacebookLoginCompleted;
-			
 			AgentInteractionManager.Singleton.clickValidator.RemoveArea(panelRect);
 			Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator.ToString());
 			

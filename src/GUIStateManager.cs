@@ -58,12 +58,12 @@ public class GUIStateManager {
             if (is_large)
             {
                 // Large and small views are exclusive: opening one always clears the other's flag.
-                isSmallMessageVisible = false;
+                isSmallWebviewVisible = false;
                 isLargeWebviewVisible = true;
             }
             else
             {
-                isSmallMessageVisible = true;
+                isSmallWebviewVisible = true;
                 isLargeWebviewVisible = false;
             }
             // The info panel's messages are removed before its flag drops, so none stay behind the
@@ -342,12 +342,12 @@ public class GUIStateManager {
 
         if (isLoginPanelVisible || isSignupPanelVisible)
         {
-            GUILoginSignupPanel.Singleton.StopDrawingEmailSignUpPopUp();
+            GUILoginSignupPanel.StopDrawingLoginSignupPanel();
         }
 
         PanelManager.HidePanels();
         isLargeWebviewVisible = false;
-        isSmallMessageVisible = false;
+        isSmallWebviewVisible = false;
         isInfoPanelVisible = false;
         isLoginPanelVisible = false;
         isSignupPanelVisible = false;

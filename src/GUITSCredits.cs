@@ -55,7 +55,8 @@ public class GUITSCredits : GUIManagerBase {
 		XPos = CameraManager.ScreenLeft;
 		Width = CameraManager.ScreenWidth;
 		Height = CameraManager.ScreenHeight - YPos;
-		facebookGroupYPos = YPos + textHeight;
+		// Relative to YPos: DrawFacebook places the avatars inside a group that starts at YPos.
+		facebookGroupYPos = textHeight;
 		facebookGroupHeight = Height - facebookGroupYPos;
 		TimesSquareManager.BeginFinale += new GenericTSEventDelegate( this.OnBeginFinale );
 		TimesSquareManager.BeginCredits += new GenericTSEventDelegate( this.OnBeginCredits );

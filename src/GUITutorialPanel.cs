@@ -61,6 +61,9 @@ public class GUITutorialPanel : GUIManagerBase
 	void Start() {
 		bgStyle = GUISkinRef.FindStyle("border");
 		closeBtnStyle = GUISkinRef.FindStyle("close");
+		// The pages load with the tutorial and show after the user info step; the invite follows.
+		MOTutorial.TutorialLoad += LoadTutorialPages;
+		GUIUpdateUserInfoPanel.Singleton.UpdateUserInfoPanelDestroyed += StartDrawingTutorial;
 	}
 	
 	public void LoadTutorialPages() {
@@ -138,7 +141,7 @@ public class GUITutorialPanel : GUIManagerBase
 		if(tutorialPagesLoaded >= tutorialLength) {
 			PelranoLog.Ben("TUTORIALS ARE LOADED!!!!");
 			isTutorialLoaded = true;
-            TutorialPanelLoaded();
+            if (TutorialPanelLoaded != null) TutorialPanelLoaded();
 		}
 	}
 	

@@ -1715,6 +1715,7 @@ public class NetworkManager : MonoBehaviour
 			if (num_connections > 0) {
 				PelranoLog.Ben("SEND NEW CONNECTION MESSAGE!");
 				SideMessageManager.NewConnection(num_connections);
+				MessageManager.NewConnectionsFound(num_connections);
 			}	
 		});
 	}

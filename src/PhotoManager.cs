@@ -36,6 +36,7 @@ public static class PhotoManager
 	{
 		// The engine stand-in draws nothing, so the screen's pixels are a blank texture of its size.
 		currentPhoto = new Texture2D(CameraManager.ScreenWidth, CameraManager.ScreenHeight);
+		currentPhoto.name = "Photo";
 		isTakingPhoto = false;
 		log.Debug("Photo taken " + CameraManager.ScreenWidth + "x" + CameraManager.ScreenHeight);
 		GUIStateManager.ShowPhotoPanel();

@@ -40,7 +40,10 @@ public class SmallMessageDisplayManager
 			currentSmallMessageObject.OnStart ();
 		}
 
-		messageAge += Time.deltaTime;
+		// OnGUI runs once per event, so the clock moves on the repaint pass only.
+		if (Event.current.type == EventType.Repaint) {
+			messageAge += Time.deltaTime;
+		}
 		float total_time = messageHoldTime + 2f * messageFadeTime;
 		messageCurrentAlpha = Mathf.Clamp01 (Mathf.Min (messageAge, total_time - messageAge) / messageFadeTime);
 		if (messageAge >= total_time) {

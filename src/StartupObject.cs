@@ -79,7 +79,7 @@ public class StartupObject : MonoBehaviour
 		foreach (Type type in sceneObjects)
 			new GameObject(type.Name).AddComponent(type);
 		foreach (string panel in webPanels)
-			new GameObject(panel + "Panel").AddComponent<WebBrowserView>();
+			new GameObject(panel + "Panel").AddComponent<WebBrowserView>().baseOffset = 70;   // below the top row
 		// Made now, not at the first travel, so that it hears the first user load.
 		FeedEventEmitter emitter = FeedEventEmitter.Singleton;
 
@@ -94,6 +94,11 @@ public class StartupObject : MonoBehaviour
 			p.textboxMaxLength = 64;
 			p.textboxNicknameMessage = p.textboxEmailMessage = p.textboxPasswordMessage = p.textboxConfirmPasswordMessage = string.Empty;
 			p.nicknameTitleTxt = "Nickname"; p.emailTitleTxt = "Email"; p.passwordTitleTxt = "Password"; p.confirmPasswordTitleTxt = "Confirm password";
+			p.bgTutorialWidth = p.bgPopupWidth = 560; p.bgTutorialHeight = p.bgPopupHeight = 420; p.popupWidth = 480; p.popupHeight = 340;
+			p.titleHeight = 40; p.poptitleHeight = 30; p.subtitleHeight = 30; p.errorTitleHeight = 30; p.errorContentHeight = 60;
+			p.facebookWidth = p.emailWidth = 160; p.facebookHeight = p.emailHeight = 60; p.facebookYPos = p.emailYPos = p.facebookPopupYPos = p.emailPopupYPos = 100;
+			p.signupWidth = 120; p.signupHeight = 40; p.skipWidth = 200; p.skipHeight = 40; p.controlGroupHeight = 80;
+			p.closeMainWidth = p.closeMainHeight = p.closeWidth = p.closeHeight = 30; p.textboxWidth = 260; p.textboxHeight = 30; p.defaultPopupHorizontalBuffer = 20;
 		});
 		Scene<GUIInvitePanel>(p => {
 			p.titleTxt = "Invite your friends"; p.poptitleTxt = "Invite a friend by email";
@@ -105,7 +110,16 @@ public class StartupObject : MonoBehaviour
 			p.textfieldMaxLength = 32; p.textboxMaxLength = 250; p.textbox1DefaultMessage = p.textbox2DefaultMessage = string.Empty;
 		});
 		Scene<GUIFamousUserPanel>(p => { p.titleTxt = "Follow some famous ocean lovers"; p.numCols = 3; });
-		Scene<GUIFeedPanel>(p => { p.messageHoldInterval = 3; p.rowDisplayCount = 2; p.colDisplayCount = 4; });
+		Scene<GUIFeedPanel>(p => { p.messageHoldInterval = 3; p.rowDisplayCount = 2; p.colDisplayCount = 4; p.messageDisplayCount = 8; p.feedGroupObjHeight = 50; p.feedGroupAnimDelta = 20; });
+		Scene<GUITutorialPanel>(p => {
+			p.panelWidth = 640; p.panelHeight = 480; p.pageXPos = 20; p.pageYPos = 40; p.pageWidth = 600; p.pageHeight = 380;
+			p.prevPageWidth = p.nextPageWidth = 40; p.prevPageHeight = p.nextPageHeight = 30;
+		});
+		Scene<GUIWhaleDonationPanel>(p => {
+			p.bgWidth = 700; p.bgHeight = 460; p.quitBtnWidth = p.quitBtnHeight = 30; p.titleHeight = 40; p.imageWidth = p.causeWidth = 300; p.imageHeight = p.causeHeight = 150;
+			p.messageHeight = 120; p.donationTitleWidth = 300; p.donationDescriptionHeight = 60; p.donateBtnWidth = 120; p.donateBtnHeight = 44;
+			p.donationTitleTxt = "Help the blue whale"; p.donationDescriptionTxt = "Every donation protects the whale's migration routes.";
+		});
 		Scene<GUITSCredits>(p => {
 			p.textCredits = "elneDex: an ocean shared by everyone who dove in"; p.textThankYou = "Thank you for diving in!"; p.textScrolling = "Keep exploring the ocean at home in elneDex";
 			p.textScrollingAnimDelta = 2; p.textScrollingWidthHBuffer = 100; p.facebookRowCount = 3;

@@ -47,7 +47,7 @@ public class TimesSquareManager : MonoBehaviour
 			hasCountdownPanel = Convert.ToBoolean(currentExperience["hasCountdownPanel"]);
 			hasFeedsPanel = Convert.ToBoolean(currentExperience["hasFeedsPanel"]);
 			endTime = DateTime.ParseExact((string)currentExperience["endsAt"], "yyyy-MM-dd\\THH:mm:ss.fff\\Z", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
-			log.Info("Shared experience " + currentExperience["name"] + " ends " + endTime + " now " + NetworkManager.ServerTimeAsDateTime + " / " + StartupObject.ServerTime);
+			log.Info("Shared experience " + currentExperience["name"] + " ends " + endTime);
 			isExperienceLoaded = true;
 		});
 	}

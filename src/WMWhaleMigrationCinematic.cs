@@ -21,6 +21,7 @@ public class WMWhaleMigrationCinematic : BaseCameraMode
 		{
 			log.Info("Whale migration cinematic finished");
 			CameraManager.GotoNextCamera(false);
+			GUIWhaleDonationPanel.StartDrawingPanel();
 		}
 	}
 }

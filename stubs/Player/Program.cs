@@ -101,7 +101,11 @@ static class Program
 			at = new Vector2(x, y);
 		else
 		{
-			DrawnControl target = GUI.drawn.LastOrDefault(c => c.text == rest || c.tooltip == rest) ?? GUI.drawn.LastOrDefault(c => Shows(c, rest));
+			// a button before a label of the same text (a hover tooltip shows its button's name); a
+			// button that shows only its style's image is found by the style's name
+			DrawnControl target = GUI.drawn.LastOrDefault(c => c.kind == "Button" && (c.text == rest || c.tooltip == rest))
+				?? GUI.drawn.LastOrDefault(c => c.text == rest || c.tooltip == rest) ?? GUI.drawn.LastOrDefault(c => c.kind != "Label" && c.style == rest)
+				?? GUI.drawn.LastOrDefault(c => Shows(c, rest));
 			if (target == null)
 			{
 				Console.WriteLine("click: nothing shows " + rest);

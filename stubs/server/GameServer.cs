@@ -65,6 +65,8 @@ namespace StandInServer
 		public readonly HashSet<int> UnlockedSets = new HashSet<int>();
 		public JsonArray Spheres, Variants, Sets, Missions;
 		public string NewerBuild;                // null, "optional" or "required": the versions list then offers a newer build
+		public readonly Dictionary<string, int> FailPaths = new Dictionary<string, int>();   // paths answered with an error object and this status (500: a failing server)
+		public readonly HashSet<string> HeldPaths = new HashSet<string>();   // paths not answered while listed, as a slow download
 		public int WhaleZone, GeoLocatedSphere;
 		public DateTime? ExperienceEndsAt;       // the shared experience's end; when unset, the first request sets it experienceSeconds ahead
 		public List<int> NewUserSpheres;
@@ -166,6 +168,7 @@ namespace StandInServer
 		}
 
 		public User FindUser(int id) { lock (Sync) return Users.Find(u => u.Id == id); }
+		bool Held(string path) { lock (Sync) return HeldPaths.Contains(path); }
 
 		JsonNode Load(string name) { return JsonNode.Parse(File.ReadAllText(Path.Combine(DataDir, name + ".json"))); }
 		string Base { get { return "http://127.0.0.1:" + Port; } }
@@ -546,6 +549,8 @@ namespace StandInServer
 				http.InputStream.CopyTo(ms);
 				raw = ms.ToArray();
 			}
+			while (listener.IsListening && Held(http.Url.AbsolutePath))
+				Thread.Sleep(50);
 			lock (Sync)
 			{
 				Req r = new Req { Http = http, Body = Encoding.UTF8.GetString(raw) };
@@ -554,11 +559,11 @@ namespace StandInServer
 				ParseBody(r, raw, http.ContentType ?? "");
 				logged = new LoggedRequest { Method = http.HttpMethod, Path = http.RawUrl, Body = r.Body };
 				Requests.Add(logged);
-				reply = null;
+				reply = FailPaths.TryGetValue(http.Url.AbsolutePath, out int failure) ? Error(failure, "Server error", "The stand-in server fails this request.") : null;
 				foreach ((string method, Regex path, Func<Req, Match, Reply> handle) in routes)
 				{
 					Match m = path.Match(http.Url.AbsolutePath);
-					if (m.Success && Regex.IsMatch(http.HttpMethod, "^(" + method + ")$"))
+					if (reply == null && m.Success && Regex.IsMatch(http.HttpMethod, "^(" + method + ")$"))
 					{
 						try { reply = handle(r, m); }
 						catch (Exception e) { reply = Error(e is NullReferenceException ? 404 : 400, "Bad request", e.Message); }

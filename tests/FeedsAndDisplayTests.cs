@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using StandInServer;
+using Xunit;
+
+public class FeedsAndDisplayTests
+{
+	[Fact]
+	public void FeedsShowThePublicEntriesAndTheFollowerStripAndTheLoginPostsItsDiveIn()
+	{
+		using (var game = new Game())
+		{
+			game.Settings["BLU_FORCE_LOGIN_EMAIL"] = "marina@example.com";
+			game.Settings["BLU_FORCE_LOGIN_PASSWORD"] = "seahorse";
+			lock (game.Server.Sync)
+			{
+				game.Server.Follows.Add(new Follow { UserId = 1001, FollowedId = 2001 });
+				// newer than the client's first cursor (the engine's clock runs ahead of the wall clock)
+				game.Server.FeedEvents.Add(new FeedEvent { Id = 900, UserId = 2001, Type = "habitat", Content = "Traveled to Sandy Bottom", CreatedAt = DateTime.UtcNow.AddMinutes(5) });
+			}
+			string output = game.Play("until Marina 2000", "until Sylvia Deep - Traveled to Sandy Bottom 200", "screen");
+			Assert.Contains("until: found Sylvia Deep - Traveled to Sandy Bottom", output);
+			lock (game.Server.Sync)
+				Assert.Contains(game.Server.FeedEvents, e => e.UserId == 1001 && e.Type == "divein" && e.Content == "Dove into elneDex");
+
+			// the public display shows the people of the followed feed in its strip
+			game.Settings["BLU_TIMES_SQUARE"] = "1";
+			output = game.Play("until People across the globe 2000", "until Sylvia Deep 200", "screen");
+			Assert.Contains("\"Sylvia Deep\" style=txt-tooltip-front", output.Split("> screen")[1]);
+		}
+	}
+
+	[Fact]
+	public void PublicDisplayRunsCountdownThenCreditsAndFinaleWithAvatars()
+	{
+		using (var game = new Game())
+		{
+			game.Settings["BLU_TIMES_SQUARE"] = "1";
+			game.Server.ExperienceEndsAt = DateTime.UtcNow.AddSeconds(30);
+			lock (game.Server.Sync)
+			{
+				game.Server.FindUser(2001).Avatar = "/unity/img/sylvia.png";
+				game.Server.FeedEvents.Add(new FeedEvent { Id = 900, UserId = 2001, Type = "divein", Content = "Dove into elneDex", CreatedAt = DateTime.UtcNow });
+			}
+			string output = game.Play("until 00:00: 400", "screen", "until shared by everyone 1500", "screen",
+				"until Thank you 400", "until Keep exploring 400", "frames 40", "screen");
+			string[] screens = output.Split("> screen");
+			Assert.Contains("\"Ocean Live\" style=txt-ticker", screens[1]);
+			Assert.Contains("style=txt-countdown", screens[1]);
+			Assert.Contains("texture=connectionGoodImg", screens[1]);
+			Assert.Contains("People across the globe following", screens[1]);
+			Assert.Contains("texture=bluLogo", screens[2]);
+			Assert.Contains("until: found Thank you", output);
+			// the finale shows, on the screen, the avatar of the user who dove in during the experience
+			Match avatar = Regex.Match(screens[3], "DrawTexture \\(\\d+,(\\d+),50,50\\) texture=http://127.0.0.1:\\d+/unity/img/sylvia.png");
+			Assert.True(avatar.Success, screens[3]);
+			Assert.InRange(int.Parse(avatar.Groups[1].Value), 0, 720 - 50);
+		}
+	}
+
+	[Fact]
+	public void WhaleCinematicEndsWithTheDonationPanelWhoseDonateOpensTheStore()
+	{
+		using (var game = new Game())
+		{
+			string output = game.Play("until Welcome 2000", "click 480 493", "frames 60", "js ViewWhaleCinematic", "until Save the Oceans 800", "screen",
+				"click Donate", "frames 5", "screen", "click Close", "frames 5",
+				// closing it without owning the whale's habitat travels back to an owned one
+				"click 965 155", "frames 300", "screen");
+			string[] screens = output.Split("> screen");
+			Assert.Contains("Whale migration cinematic finished", screens[0]);
+			Assert.Contains("tooltip=\"Donate\"", screens[1]);
+			Assert.Contains("StorePanel js: theStore.ShowDonate();", output);
+			Assert.Contains("\"StorePanel: ", screens[2]);
+			Assert.Contains("Arrived in Coral Reef (1)", screens[2]);
+			Assert.DoesNotContain("Save the Oceans", screens[3]);
+		}
+	}
+
+	[Fact]
+	public void ChosenAvatarFileIsResizedAndUploaded()
+	{
+		using (var game = new Game())
+		{
+			string image = Path.Combine(Path.GetDirectoryName(game.PrefsFile), "portrait.png");
+			File.WriteAllBytes(image, Png(1024, 768));
+			game.Settings["BLU_FILE_WINDOW_PATH"] = image;
+			string output = game.Play("until Welcome 2000", "js ChooseAvatar", "frames 20");
+			Assert.Contains("InventoryPanel js: invPanel.PopulateSettings();", output);
+			lock (game.Server.Sync)
+			{
+				AvatarUpload upload = Assert.Single(game.Server.AvatarUploads);
+				Assert.Equal((512, 384), (BigEndian(upload.Data, 16), BigEndian(upload.Data, 20)));
+			}
+
+			// nothing chosen: the page hears that the upload failed, and nothing is sent
+			game.Settings.Remove("BLU_FILE_WINDOW_PATH");
+			output = game.Play("until Welcome 2000", "js ChooseAvatar", "frames 20");
+			Assert.Contains("elneDex.AvatarUploadFailed.Raise()", output);
+			lock (game.Server.Sync)
+				Assert.Single(game.Server.AvatarUploads);
+		}
+	}
+
+	// The head of a PNG file: signature and IHDR with the size (the engine reads no more).
+	static byte[] Png(int width, int height)
+	{
+		byte[] png = new byte[33];
+		new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(png, 0);
+		for (int i = 0; i < 4; i++)
+		{
+			png[16 + i] = (byte)(width >> (24 - 8 * i));
+			png[20 + i] = (byte)(height >> (24 - 8 * i));
+		}
+		return png;
+	}
+
+	static int BigEndian(byte[] data, int at)
+	{
+		return data[at] << 24 | data[at + 1] << 16 | data[at + 2] << 8 | data[at + 3];
+	}
+}

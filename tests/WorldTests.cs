@@ -1,0 +1,110 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+// Travel, critters, visitors and roamers, visiting a user's habitat: the seeded account
+// (it owns Coral Reef and Sandy Bottom) logs in at start through the client's login setting.
+public class WorldTests
+{
+	static Game Marina()
+	{
+		Game game = new Game();
+		game.Settings["BLU_FORCE_LOGIN_EMAIL"] = "marina@example.com";
+		game.Settings["BLU_FORCE_LOGIN_PASSWORD"] = "seahorse";
+		return game;
+	}
+
+	static int Count(Game game, string method, string path)
+	{
+		lock (game.Server.Sync)
+			return game.Server.Requests.Count(r => r.Method == method && r.Path.Contains(path));
+	}
+
+	[Fact]
+	public void TravelToAnOwnedSphereArrivesAndALockedOneOpensTheStore()
+	{
+		using (Game game = Marina())
+		{
+			string output = game.Play("until Marina 2000", "click Sandy Bottom", "until Traveling to Sandy Bottom 200",
+				"until You are Here 2000", "click The Cliff", "frames 5", "screen");
+			Assert.Contains("until: found Traveling to Sandy Bottom", output);
+			Assert.Contains("Sphere loaded: Sandy Bottom (2)", output);
+			Assert.Contains("Arrived in Sandy Bottom (2)", output);
+			Assert.Equal(1, Count(game, "GET", "/unity/spheres/sandybottom.unity3d"));
+			lock (game.Server.Sync)
+				Assert.Contains(game.Server.FeedEvents, e => e.Type == "habitat" && e.Metadata.Contains("2"));
+			// The Cliff is not owned: no travel, the store shows it
+			Assert.Contains("StorePanel js: theStore.ShowSpheres( 4 );", output);
+			Assert.Matches("Box \\(.*\\) \"StorePanel", output);
+			Assert.DoesNotContain("Traveling to The Cliff", output);
+		}
+	}
+
+	[Fact]
+	public void NewCrittersAreOwnedAndNamedAndAFollowedOneIsTagged()
+	{
+		using (Game game = Marina())
+		{
+			// the user comes to own two critters elsewhere (add owned): the first has its ownership
+			// moment, then the name panel asks for the second one's name
+			using (HttpClient http = new HttpClient())
+				foreach (int variant in new[] { 101, 102 })
+					http.PostAsync("http://127.0.0.1:" + game.Port + "/api/itemvariants/addowned/" + variant + "/foruser/1001.json", new StringContent("mode=graffiti")).Wait();
+			string output = game.Play(new[] { "until Marina 2000", "until You own a Blue Tang! 1000", "click Input new name" }.Concat(Enumerable.Repeat("key Backspace", 14))
+				.Concat(new[] { "type Bubbles", "click notificationOKBtn", "frames 300", "click Follow Fish", "frames 40", "screen" }).ToArray());
+			Assert.Contains("Ownership moment of owned critter", output);
+			Assert.Matches("Critter Blue Tang \\(variant 102, owned \\d+, \"Bubbles\"\\) entered the sphere", output);
+			Assert.Equal(2, Count(game, "PUT", "/api/1.0/User/1001/Owned/Variant/"));
+			// the followed critter's info shows, its first tag sounds and is posted once
+			Match info = Regex.Match(output, "> click Follow Fish(.*\\n)*.*FishInfoPanel js: .*ClickedVariant.Raise\\(\\{variantId:(\\d+),");
+			Assert.True(info.Success);
+			Assert.Contains("Sound: FoundWaldo", output);
+			Assert.Matches("Box \\(.*\\) \"FishInfoPanel", output);
+			lock (game.Server.Sync)
+				Assert.Single(game.Server.Requests, r => r.Method == "POST" && r.Path == "/api/1.0/User/1001/Variant/" + info.Groups[2].Value + "/PassportEvent");
+		}
+	}
+
+	[Fact]
+	public void VisitorsComeAndGoAndTheWhaleMigrates()
+	{
+		using (Game game = Marina())
+		{
+			// the whale moves on after the client's first look at its zone; the limited edition
+			// critter comes after five minutes in the game
+			Task move = Task.Run(() => {
+				for (int i = 0; i < 10000 && Count(game, "GET", "/Roamers/Whale/Zone") == 0; i++)
+					Thread.Sleep(20);
+				lock (game.Server.Sync)
+					game.Server.WhaleZone = 4;
+			});
+			string output = game.Play("until Marina 2000", "until The blue whale has migrated to Iceland 2500", "frames 5500");
+			Assert.True(move.IsCompleted);
+			Assert.True(Count(game, "GET", "/api/1.0/Roamers?nativesphereid=1") > 0);
+			Assert.Matches("Visitor Clownfish \\(variant 101, owned \\d+, \"Nemo's Cousin\", of user 2001\\) entered the sphere", output);
+			Assert.Matches("Visitor .* left the sphere", output);
+			Assert.Contains("until: found The blue whale has migrated to Iceland", output);
+			Assert.Contains("Roamer Mandarin Fish (variant 107) entered the sphere", output);
+			Assert.Equal(1, Count(game, "POST", "/api/itemvariants/addspawned/107.json"));
+		}
+	}
+
+	[Fact]
+	public void VisitingAUsersHabitatShowsTheirBanner()
+	{
+		using (Game game = Marina())
+		{
+			string output = game.Play("until Marina 2000", "js VisitUserSphere 2001", "until Traveling to Sylvia Deep's Habitat 200",
+				"until You are currently visiting Sylvia Deep's Habitat 2000", "frames 200", "click Coral Reef", "until Traveling to Coral Reef 200", "until You are Here 2000", "screen");
+			Assert.Contains("until: found You are currently visiting Sylvia Deep's Habitat", output);
+			Assert.Contains("Sphere loaded: My Habitat (5)", output);
+			Assert.Matches("Critter Clownfish \\(variant 101, owned \\d+, \"Nemo's Cousin\"\\) entered the sphere", output);
+			// back home the banner is gone
+			string home = output.Substring(output.LastIndexOf("> screen"));
+			Assert.DoesNotContain("You are currently visiting", home);
+		}
+	}
+}
