@@ -82,6 +82,8 @@ public class StartupObject : MonoBehaviour
 			new GameObject(panel + "Panel").AddComponent<WebBrowserView>().baseOffset = 70;   // below the top row
 		// Made now, not at the first travel, so that it hears the first user load.
 		FeedEventEmitter emitter = FeedEventEmitter.Singleton;
+		// Made now, so that its Start hears the API loading and it loads the help texts.
+		MessageManager messages = MessageManager.Singleton;
 
 		Scene<GUIFirstDiveInPrompt>(p => {
 			p.titleTxt = "Welcome to elneDex!";
@@ -104,12 +106,29 @@ public class StartupObject : MonoBehaviour
 			p.titleTxt = "Invite your friends"; p.poptitleTxt = "Invite a friend by email";
 			p.textfieldMaxLength = 64; p.textfieldNameMessage = p.textfieldEmailMessage = string.Empty;
 			p.textareaMessageMessage = "Come and explore the ocean with me in elneDex![n]Find critters, travel between habitats and share them with friends.";
+			p.bgWidth = 640; p.bgHeight = 420; p.defaultHorizontalBuffer = p.rewardInviteHorizontalBuffer = 40; p.defaultPopupHorizontalBuffer = 20; p.titleHeight = 40;
+			p.rewardWidth = p.rewardHeight = 140; p.rewardNameHeight = 25; p.rewardDetailsHeight = 40; p.facebookGroupWidth = 300; p.facebookGroupHeight = 140;
+			p.facebookWidth = p.facebookHeight = p.emailWidth = p.emailHeight = p.facebookLabelWidth = p.emailLabelWidth = 70; p.facebookLabelHeight = p.emailLabelHeight = 20;
+			p.controlGroupHeight = 70; p.nextWidth = p.skipWidth = p.sendWidth = 100; p.nextHeight = p.skipHeight = p.sendHeight = p.okHeight = 40; p.okWidth = 80;
+			p.popupWidth = 480; p.popupHeight = 340; p.poptitleHeight = p.textfieldHeight = p.closeWidth = p.closeHeight = p.errorTitleHeight = 30; p.errorContentHeight = 60;
+			p.textfieldWidth = 300; p.textareaMessageHeight = 100; p.textareaMaxLength = 300;
 		});
 		Scene<GUIUpdateUserInfoPanel>(p => {
 			p.titleTxt = "Tell us about yourself"; p.textfieldTitleTxt = "Nickname"; p.textboxTitle1Txt = "About me"; p.textboxTitle2Txt = "Why I love the ocean";
 			p.textfieldMaxLength = 32; p.textboxMaxLength = 250; p.textbox1DefaultMessage = p.textbox2DefaultMessage = string.Empty;
+			p.bgWidth = 640; p.bgHeight = 520; p.defaultHorizontalBuffer = 30; p.titleHeight = 40; p.avatarWidth = p.avatarHeight = 140;
+			p.uploadWidth = 100; p.uploadHeight = 35; p.subtitleHeight = p.textfieldHeight = 30; p.textboxTitleWidth = 300; p.textboxTitleHeight = 20;
+			p.textboxWidth = 380; p.textboxHeight = 80; p.controlGroupHeight = 70; p.nextWidth = p.skipWidth = 100; p.nextHeight = p.skipHeight = 40;
 		});
-		Scene<GUIFamousUserPanel>(p => { p.titleTxt = "Follow some famous ocean lovers"; p.numCols = 3; });
+		Scene<GUIFamousUserPanel>(p => {
+			p.titleTxt = "Follow some famous ocean lovers"; p.numCols = 3; p.bgWidth = 600; p.bgHeight = 400; p.titleHeight = 40;
+			p.avatarWidth = p.avatarHeight = 50; p.flagWidth = 16; p.flagHeight = 11; p.followWidth = p.followingWidth = 80; p.followHeight = p.followingHeight = 30;
+			p.controlGroupHeight = 70; p.nextWidth = p.skipWidth = 100; p.nextHeight = p.skipHeight = 40;
+		});
+		Scene<GUIFloatingPanel>(p => {
+			p.rewardNameHeight = p.claimedTxtHeight = 15; p.claimBtnWidth = 60; p.claimBtnHeight = 20; p.rewardGroupOuterBuffer = p.rewardGroupInnerBuffer = p.bottomVBuffer = 10;
+			p.horizontalLineWidth = 600; p.horizontalLineHeight = 2; p.avatarWidth = p.avatarHeight = 60; p.inviteMessageTxtWidth = 480; p.submitWidth = 80; p.submitHeight = 30;
+		});
 		Scene<GUIFeedPanel>(p => { p.messageHoldInterval = 3; p.rowDisplayCount = 2; p.colDisplayCount = 4; p.messageDisplayCount = 8; p.feedGroupObjHeight = 50; p.feedGroupAnimDelta = 20; });
 		Scene<GUITutorialPanel>(p => {
 			p.panelWidth = 640; p.panelHeight = 480; p.pageXPos = 20; p.pageYPos = 40; p.pageWidth = 600; p.pageHeight = 380;

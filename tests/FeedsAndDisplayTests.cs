@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using StandInServer;
 using Xunit;
@@ -20,10 +19,13 @@ public class FeedsAndDisplayTests
 				// newer than the client's first cursor (the engine's clock runs ahead of the wall clock)
 				game.Server.FeedEvents.Add(new FeedEvent { Id = 900, UserId = 2001, Type = "habitat", Content = "Traveled to Sandy Bottom", CreatedAt = DateTime.UtcNow.AddMinutes(5) });
 			}
-			string output = game.Play("until Marina 2000", "until Sylvia Deep - Traveled to Sandy Bottom 200", "screen");
+			string output = game.Play("until Marina 2000", "until Sylvia Deep - Traveled to Sandy Bottom 200", "click Sandy Bottom", "until You are Here 2000");
 			Assert.Contains("until: found Sylvia Deep - Traveled to Sandy Bottom", output);
 			lock (game.Server.Sync)
+			{
 				Assert.Contains(game.Server.FeedEvents, e => e.UserId == 1001 && e.Type == "divein" && e.Content == "Dove into elneDex");
+				Assert.Contains(game.Server.FeedEvents, e => e.UserId == 1001 && e.Type == "habitat" && e.Content == "Traveled to Sandy Bottom");
+			}
 
 			// the public display shows the people of the followed feed in its strip
 			game.Settings["BLU_TIMES_SQUARE"] = "1";
@@ -76,6 +78,33 @@ public class FeedsAndDisplayTests
 			Assert.Contains("\"StorePanel: ", screens[2]);
 			Assert.Contains("Arrived in Coral Reef (1)", screens[2]);
 			Assert.DoesNotContain("Save the Oceans", screens[3]);
+			lock (game.Server.Sync)
+				Assert.Empty(game.Server.FeedEvents);   // a guest's travels are not posted to the feeds
+		}
+	}
+
+	[Fact]
+	public void TutorialPagesGoForwardAndBackThenTheInviteFollows()
+	{
+		using (var game = new Game())
+		{
+			// a registered user who has not done the tutorial yet
+			lock (game.Server.Sync)
+				game.Server.Users.Add(new User { Id = 3001, Nickname = "Kai", Email = "kai@example.com", Password = "reef", Token = "kaitoken", Spheres = { 1 } });
+			game.Settings["BLU_FORCE_LOGIN_EMAIL"] = "kai@example.com";
+			game.Settings["BLU_FORCE_LOGIN_PASSWORD"] = "reef";
+			const string Next = "click 680 582", Previous = "click 600 582";
+			string output = game.Play("until Follow some 2000", "click skip", "until Tell us 300", "frames 30", "click skip", "frames 100", "screen",
+				Next, "frames 2", "screen", Next, "frames 2", "screen", Previous, "frames 2", "screen", Next, "frames 2", Next, "frames 100", "screen");
+			string[] screens = output.Split("> screen");
+			Assert.Contains("/unity/img/tutorial-page-1.png", screens[1]);
+			Assert.DoesNotContain("texture=prevPage", screens[1]);
+			Assert.Contains("/unity/img/tutorial-page-2.png", screens[2]);
+			Assert.Contains("/unity/img/tutorial-page-3.png", screens[3]);
+			Assert.Contains("/unity/img/tutorial-page-2.png", screens[4]);
+			// next on the last page closes the pages and the tutorial's invite step opens
+			Assert.Contains("\"Invite your friends\"", screens[5]);
+			Assert.DoesNotContain("tutorial-page", screens[5]);
 		}
 	}
 

@@ -26,6 +26,7 @@ namespace UnityEngine
 	{
 		public string kind, text, tooltip, style, texture;
 		public Rect rect;
+		public float alpha = 1;
 
 		public override string ToString()
 		{
@@ -34,6 +35,7 @@ namespace UnityEngine
 			if (!string.IsNullOrEmpty(tooltip)) line += " tooltip=\"" + tooltip + "\"";
 			if (!string.IsNullOrEmpty(style)) line += " style=" + style;
 			if (!string.IsNullOrEmpty(texture)) line += " texture=" + texture;
+			if (alpha < 1) line += " alpha=" + alpha.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
 			return line;
 		}
 	}
@@ -131,7 +133,7 @@ namespace UnityEngine
 			if (!string.IsNullOrEmpty(tip) && abs.Contains(Input.guiMouse))
 				tooltip = tip;
 			if (Event.current != null && Event.current.type == EventType.Repaint)
-				drawn.Add(new DrawnControl { kind = kind, rect = abs, text = text, tooltip = tip, style = style == null ? null : style.name, texture = image == null ? null : image.name });
+				drawn.Add(new DrawnControl { kind = kind, rect = abs, text = text, tooltip = tip, style = style == null ? null : style.name, texture = image == null ? null : image.name, alpha = color.a });
 			return abs;
 		}
 

@@ -62,6 +62,8 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				Call(mb, "OnApplicationQuit");
+			// The engine writes the PlayerPrefs to disk when the application quits.
+			PlayerPrefs.Save();
 		}
 
 		internal static MethodInfo FindMethod(Type type, string name)
