@@ -8,16 +8,20 @@ public class StartTests
 	{
 		using (var game = new Game())
 		{
-			string output = game.Play("until Welcome 2000", "screen");
+			string output = game.Play("until % 2000", "until Welcome 2000", "click guest", "until Take Photo 600", "screen");
+			Assert.Contains("until: found %", output);
 			Assert.Contains("until: found Welcome", output);
 			Assert.Contains("Sphere loaded: Coral Reef", output);
 			Assert.Single(game.Server.Users, u => u.Guest);
 			string[] asked = game.Server.Requests.Select(r => r.Path).ToArray();
 			int ping = System.Array.IndexOf(asked, "/api/1.0");
 			Assert.InRange(ping, 0, System.Array.FindIndex(asked, p => p.StartsWith("/api/1.0/User")));
-
+			string screen = output.Substring(output.LastIndexOf("> screen"));
+			Assert.Contains("tooltip=\"Follow Fish\"", screen);
+			Assert.Contains("\"Anonymous\" style=txt-username", screen);
 			// a second start comes back as the same user through the saved session cookie
-			game.Play("until Welcome 2000");
+			output = game.Play("until Take Photo 2000");
+			Assert.Contains("until: found Take Photo", output);
 			Assert.Single(game.Server.Users, u => u.Guest);
 		}
 	}
