@@ -2363,7 +2363,7 @@ public class GUIGraffitiManager : GUIManagerBase
 			owned_fish_name = owned_item_data.name;
 			// Owner data is only passed on for a named owned fish; an unnamed one is shown with
 			// owner and owned id of 0.
-			if (owned_fish_name != string.Empty && owned_fish_name.Length > 0)
+			if (owned_fish_name != null && owned_fish_name != string.Empty && owned_fish_name.Length > 0)
 			{
 				ownedOwnerUserID = owned_item_data.userID;
 				ownedID = owned_item_data.ownedID;
@@ -4232,6 +4232,7 @@ public class GUIGraffitiManager : GUIManagerBase
 		else
 		{
 			singleton.isVariantPurchased = true;
+			singleton.AutoNamePurchasedFish();
 		}
 		
 		MainMenuClose(false);
@@ -4262,6 +4263,7 @@ public class GUIGraffitiManager : GUIManagerBase
 		variantChosentonameFromSetURL = variantImageURL;
 		
 		isVariantPurchased = true;
+		AutoNamePurchasedFish();
 	}
 	
 	//////////////////

@@ -44,19 +44,22 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void NewCrittersAreOwnedAndNamedAndAFollowedOneIsTagged()
+	public void NewCrittersAreOwnedAndAutoNamedAndAFollowedOneIsTagged()
 	{
 		using (Game game = Marina())
 		{
 			// the user comes to own two critters elsewhere (add owned): the first has its ownership
-			// moment, then the name panel asks for the second one's name
+			// moment, then the second is named after the user and has its own; the page renames it
+			string owned = null;
 			using (HttpClient http = new HttpClient())
 				foreach (int variant in new[] { 101, 102 })
-					http.PostAsync("http://127.0.0.1:" + game.Port + "/api/itemvariants/addowned/" + variant + "/foruser/1001.json", new StringContent("mode=graffiti")).Wait();
-			string output = game.Play(new[] { "until Marina 2000", "until You own a Blue Tang! 1000", "click Input new name" }.Concat(Enumerable.Repeat("key Backspace", 14))
-				.Concat(new[] { "type Bubbles", "click notificationOKBtn", "frames 300", "click Follow Fish", "frames 40", "screen" }).ToArray());
-			Assert.Contains("Ownership moment of owned critter", output);
-			Assert.Matches("Critter Blue Tang \\(variant 102, owned \\d+, \"Bubbles\"\\) entered the sphere", output);
+					owned = Regex.Match(http.PostAsync("http://127.0.0.1:" + game.Port + "/api/itemvariants/addowned/" + variant + "/foruser/1001.json", new StringContent("mode=graffiti"))
+						.Result.Content.ReadAsStringAsync().Result, "\"userownedvariantid\":(\\d+)").Groups[1].Value;
+			string output = game.Play("until Marina 2000", "frames 600", "js UserNamedVariant {\"userownedvariantid\":" + owned + ",\"name\":\"Bubbles\"}",
+				"click Follow Fish", "frames 40", "screen");
+			Assert.Contains("Critter Blue Tang (variant 102, owned " + owned + ", \"Marin's Fish\") entered the sphere", output);
+			Assert.Single(Regex.Matches(output, "Ownership moment of owned critter " + owned + " \\("));
+			Assert.Contains("Name label of Blue Tang: Bubbles", output);
 			Assert.Equal(2, Count(game, "PUT", "/api/1.0/User/1001/Owned/Variant/"));
 			// the followed critter's info shows, its first tag sounds and is posted once
 			Match info = Regex.Match(output, "> click Follow Fish(.*\\n)*.*FishInfoPanel js: .*ClickedVariant.Raise\\(\\{variantId:(\\d+),");
@@ -65,6 +68,12 @@ public class WorldTests
 			Assert.Matches("Box \\(.*\\) \"FishInfoPanel", output);
 			lock (game.Server.Sync)
 				Assert.Single(game.Server.Requests, r => r.Method == "POST" && r.Path == "/api/1.0/User/1001/Variant/" + info.Groups[2].Value + "/PassportEvent");
+
+			// the next start has the critter from the server, unnamed there: following it shows its info
+			output = game.Play("until Marina 2000", "frames 300", "js FollowVariant 102", "frames 40", "screen");
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("Camera follows Blue Tang", output);
+			Assert.Matches("Box \\(.*\\) \"FishInfoPanel", output.Split("> screen")[1]);
 		}
 	}
 
