@@ -1086,8 +1086,7 @@ public class GUIFloatingPanel : GUIManagerBase
 		// Cleared on every share so no hold outlives the post, whichever path reached here.
 		GUIStateManager.holdPhotoPanelOpenForLogin = false;	// make sure it is false no matter whats happening
 		
-		// Clears only isPanelSetupComplete; the panel state elsewhere is not changed here.
-		CloseFloatingPanel();
+		GUIStateManager.CloseFloatingPanel();
 	}
 	private void DrawPhotoPanel()
 	{

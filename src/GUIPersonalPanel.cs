@@ -236,6 +236,7 @@ public class GUIPersonalPanel : GUIManagerBase {
 		if ( new_points > 0 ) {
 			if ( GUIStateManager.socialVariantTagCreditsIncoming ) {
 				InfoPanelMessageManager.PointsReward( new_points );
+				GUIStateManager.socialVariantTagCreditsIncoming = false;
 			} else {
 				SideMessageManager.PointsReward( new_points );
 			}

@@ -334,10 +334,11 @@ public class GUIStateManager {
     public static void CloseWebkitView()
     {
         // Messages are removed before the flags reset, since the check depends on the flag still
-        // being set.
+        // being set. A tag credit still to come has no info panel left to show in.
         if (isInfoPanelVisible)
         {
             InfoPanelMessageManager.Singleton.RemoveMessages();
+            socialVariantTagCreditsIncoming = false;
         }
 
         if (isLoginPanelVisible || isSignupPanelVisible)

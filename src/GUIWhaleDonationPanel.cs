@@ -247,6 +247,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
         whaleDonationPanelFader.fadeInTime = 1;
 
         GUIMasterManager.Render += DrawPanel;
+        JSBridge.UserDonated += UserDonated;
 
         TimingManager.setTimeout(1f, delegate
         {
@@ -267,6 +268,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
     public void _StopDrawingPanel()
     {
         PelranoLog.Ben("WHALE DONATION PANEL - STOP");
+        JSBridge.UserDonated -= UserDonated;
         whaleDonationPanelFader.alpha = 1f;
         whaleDonationPanelFader.fadeOutTime = 1f;
 
@@ -283,6 +285,19 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
         });
     }
 
+
+    /// <summary>
+    /// The page reports a donation while the panel is up: the store view closes with the panel
+    /// and the GUI comes back.
+    /// </summary>
+    private void UserDonated()
+    {
+        PelranoLog.Ben("WHALE DONATION - USER DONATED");
+        isDonationSuccessful = true;
+        GUIStateManager.CloseWebkitView();
+        GUIGraffitiManager.ExternalFadeEntireGUIIn();
+        StopDrawingPanel();
+    }
 
     private void DrawPanel()
     {

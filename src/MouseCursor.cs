@@ -108,9 +108,9 @@ public class MouseCursor : MonoBehaviour {
 		yield return new WaitForSeconds(3.0f);
 		PelranoLog.Ben("FADE TIMER FINISHED" + Time.time);
 		fadeTimerStart = false;
-		// Movement during the wait sets cursorIsMoving, so the fade is skipped. The next still
-		// frame starts a new timer.
-		if(cursorIsMoving == false) {
+		// Movement during the wait sets cursorIsMoving, and a cursor still fading up has moved,
+		// so the fade is skipped. The next still frame starts a new timer.
+		if(cursorIsMoving == false && !cursorIsFadingUp) {
 			cursorIsFadingDown = true;	
 		}
 		 

@@ -89,12 +89,13 @@ public class TimesSquareManager : MonoBehaviour
 				GUIFeedPanel.ShowFeedPanel();
 			}
 		}
-		if (!isExperienceOver && NetworkManager.ServerTimeAsDateTime >= endTime)
+		// The end waits for the intro: the credits show on the reduced display.
+		if (isInterfaceHidden && !isExperienceOver && NetworkManager.ServerTimeAsDateTime >= endTime)
 		{
 			isExperienceOver = true;
 			log.Info("Shared experience over");
 			GUIMasterManager.singleton.fadeFeedOut = true;
-			if (hasFeedsPanel && isInterfaceHidden)
+			if (hasFeedsPanel)
 			{
 				GUIFeedPanel.singleton.FeedPanelDestroyed += StartCredits;
 				GUIFeedPanel.RemoveFeedPanel();

@@ -83,7 +83,9 @@ public class MessageTests
 		using (var game = new Game())
 		{
 			LogIn(game, "marina@example.com", "seahorse");
-			string output = game.Play("until Marina 2000", "js UserGotPoints 25", "until You earned 25 points 400", "screen",
+			// a critter of the visited user's is tagged and its info closed: later points are side messages
+			string output = game.Play("until Marina 2000", "js VisitUserSphere 2001", "until You are currently visiting 2000", "frames 200",
+				"click Follow Fish", "frames 60", "click Close", "frames 20", "js UserGotPoints 25", "until You earned 25 points 400", "screen",
 				"click You earned 25 points", "frames 5", "screen", "click Close", "frames 20",
 				// a follower found by the 60 s poll; the message goes by itself
 				(Action)(() => { lock (game.Server.Sync) game.Server.Users.Find(u => u.Id == 1001).NewFollowers.Add(2001); }),
@@ -91,6 +93,7 @@ public class MessageTests
 				(Action)(() => { lock (game.Server.Sync) { Assert.Contains(game.Server.Requests, r => r.Path == "/api/1.0/Roamers/Whale/Zone"); game.Server.WhaleZone = game.Server.WhaleZone % 12 + 1; } }),
 				"until The blue whale has migrated 700", "click The blue whale has migrated", "frames 300");
 			string[] screens = output.Split("> screen");
+			Assert.Contains("USER SOCIAL TAGGED VARIANT", screens[0]);
 			Assert.Contains("\"You earned 25 points\" style=txt-description1", screens[1]);
 			Assert.Contains("UWK InventoryPanel js: invPanel.ShowProfile();", screens[1]);   // the click opens the web panel
 			Assert.Contains("\"InventoryPanel: http://127.0.0.1:" + game.Port + "/inventory\"", screens[2]);
