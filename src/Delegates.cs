@@ -127,8 +127,7 @@ public enum ErrorResolutionType
 {
 	Restart,
 	Continue,
-	Quit,
-	Retry
+	Quit
 }
 
 public enum EventStreamType

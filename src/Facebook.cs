@@ -12,7 +12,7 @@ public class Facebook
 	private static GameObject facebookAuthObject = null;
 	private static Action<bool> authCallback = null;
 
-	// the social site's API; the setting points it elsewhere (the server stand-in)
+	// the social site's API; the setting BLU_SOCIAL_SERVER points it at another host
 	private static string graphURL = Environment.GetEnvironmentVariable("BLU_SOCIAL_SERVER") ?? "https://graph.facebook.com";
 
 	/// <summary>

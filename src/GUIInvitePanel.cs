@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 
-
 public class GUIInvitePanel : GUIManagerBase {
   private static GUIInvitePanel singleton;
   public GUISkin GUISkinRef;

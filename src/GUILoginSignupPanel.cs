@@ -3,11 +3,6 @@ using System;
 using System.Collections;
 using Boomlagoon.JSON;
 
-
-
-
-
-
 public class GUILoginSignupPanel : GUIManagerBase
 {
 	//---------------------------------------

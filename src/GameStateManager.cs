@@ -229,7 +229,7 @@ public class GameStateManager : SingletonBehaviour<GameStateManager>
 			// Continue also cancels a restart that is still pending.
 			doRestart = false;
 		}
-		else if( ResolutionType == ErrorResolutionType.Retry)
+		else if( ResolutionType == ErrorResolutionType.Restart)
 		{
 			// The restart runs on the next Update, outside OnGUI.
 			doRestart = true;

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using UWK;
 
-
 public class JSBridge
 {
     static Log log = Log.GetLog( typeof( JSBridge ).FullName );

@@ -10,8 +10,6 @@ using CalraTia;
 using ElneDex;
 using Debug = UnityEngine.Debug;
 
-
-
 public class NetworkManager : MonoBehaviour
 {
 	public APIInfo api = new APIInfo();

@@ -34,8 +34,9 @@ public static class PhotoManager
 
 	private static void CaptureScreen()
 	{
-		// The engine stand-in draws nothing, so the screen's pixels are a blank texture of its size.
 		currentPhoto = new Texture2D(CameraManager.ScreenWidth, CameraManager.ScreenHeight);
+		currentPhoto.ReadPixels(new Rect(0, 0, CameraManager.ScreenWidth, CameraManager.ScreenHeight), 0, 0);
+		currentPhoto.Apply();
 		currentPhoto.name = "Photo";
 		isTakingPhoto = false;
 		log.Debug("Photo taken " + CameraManager.ScreenWidth + "x" + CameraManager.ScreenHeight);

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using PieceType = BoardPieceController.PieceType;
 
-// define callback func for when AJAX data successfully loaded from server
-
 /// <summary>
 /// Loads side message templates from the server, queues copies of them, and draws the active ones
 /// as a stack at the right edge of the screen.

@@ -1,16 +1,30 @@
 using UnityEngine;
 
 /// <summary>
-/// Resizes a texture by nearest-neighbour sampling (Point). The engine stand-in's Texture2D holds
-/// no pixels, only its size, so the resized texture is a new one of the new size with the old
-/// one's name.
+/// Resizes a texture by nearest-neighbour sampling (Point): each new pixel takes the source pixel
+/// under it. The resized texture keeps the old one's name.
 /// </summary>
 public class TextureResize
 {
 	public static void Point(ref Texture2D tex, int newWidth, int newHeight)
 	{
+		Color[] pixels = tex.GetPixels();
+		Color[] newPixels = new Color[newWidth * newHeight];
+		float ratioX = (float)tex.width / newWidth;
+		float ratioY = (float)tex.height / newHeight;
+		for (int y = 0; y < newHeight; y++)
+		{
+			int row = (int)(y * ratioY) * tex.width;
+			for (int x = 0; x < newWidth; x++)
+			{
+				newPixels[y * newWidth + x] = pixels[row + (int)(x * ratioX)];
+			}
+		}
+		
 		Texture2D resized = new Texture2D(newWidth, newHeight);
 		resized.name = tex.name;
+		resized.SetPixels(newPixels);
+		resized.Apply();
 		tex = resized;
 	}
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using StandInServer;
 using Xunit;
 
@@ -14,12 +16,21 @@ public class FeedsAndDisplayTests
 			game.Settings["BLU_FORCE_LOGIN_EMAIL"] = "marina@example.com";
 			game.Settings["BLU_FORCE_LOGIN_PASSWORD"] = "seahorse";
 			lock (game.Server.Sync)
-			{
 				game.Server.Follows.Add(new Follow { UserId = 1001, FollowedId = 2001 });
-				// newer than the client's first cursor (the engine's clock runs ahead of the wall clock)
-				game.Server.FeedEvents.Add(new FeedEvent { Id = 900, UserId = 2001, Type = "habitat", Content = "Traveled to Sandy Bottom", CreatedAt = DateTime.UtcNow.AddMinutes(5) });
-			}
-			string output = game.Play("until Marina 2000", "until Sylvia Deep - Traveled to Sandy Bottom 200", "click Sandy Bottom", "until You are Here 2000");
+			// the followed user travels a second after the client's first look at the feed (the client
+			// reckons the server's time from the ping, a little ahead of it)
+			Func<int> polls = () => { lock (game.Server.Sync) return game.Server.Requests.Count(r => r.Path.StartsWith("/api/1.0/User/1001/Feed?")); };
+			Func<int, Action> travels = id => {
+				int before = polls();
+				return () => {
+					for (int i = 0; i < 500 && polls() == before; i++)
+						Thread.Sleep(20);
+					Thread.Sleep(1000);
+					lock (game.Server.Sync)
+						game.Server.FeedEvents.Add(new FeedEvent { Id = id, UserId = 2001, Type = "habitat", Content = "Traveled to Sandy Bottom", CreatedAt = DateTime.UtcNow });
+				};
+			};
+			string output = game.Play("until Marina 2000", travels(900), "until Sylvia Deep - Traveled to Sandy Bottom 1400", "click Sandy Bottom", "until You are Here 2000");
 			Assert.Contains("until: found Sylvia Deep - Traveled to Sandy Bottom", output);
 			lock (game.Server.Sync)
 			{
@@ -29,7 +40,7 @@ public class FeedsAndDisplayTests
 
 			// the public display shows the people of the followed feed in its strip
 			game.Settings["BLU_TIMES_SQUARE"] = "1";
-			output = game.Play("until People across the globe 2000", "until Sylvia Deep 200", "screen");
+			output = game.Play("until People across the globe 2000", travels(901), "until Sylvia Deep 1400", "screen");
 			Assert.Contains("\"Sylvia Deep\" style=txt-tooltip-front", output.Split("> screen")[1]);
 		}
 	}
@@ -40,14 +51,14 @@ public class FeedsAndDisplayTests
 		using (var game = new Game())
 		{
 			game.Settings["BLU_TIMES_SQUARE"] = "1";
-			game.Server.ExperienceEndsAt = DateTime.UtcNow.AddSeconds(30);
+			game.Server.ExperienceEndsAt = DateTime.UtcNow.AddSeconds(10);
 			lock (game.Server.Sync)
 			{
 				game.Server.FindUser(2001).Avatar = "/unity/img/sylvia.png";
 				game.Server.FeedEvents.Add(new FeedEvent { Id = 900, UserId = 2001, Type = "divein", Content = "Dove into elneDex", CreatedAt = DateTime.UtcNow });
 			}
-			string output = game.Play("until 00:00: 400", "screen", "until shared by everyone 1500", "screen",
-				"until Thank you 400", "until Keep exploring 400", "frames 40", "screen");
+			string output = game.Play("until 00:00: 400", "screen", (Action)(() => Thread.Sleep(Math.Max(0, (int)(game.Server.ExperienceEndsAt.Value - DateTime.UtcNow).TotalMilliseconds))),
+				"until shared by everyone 1500", "screen", "until Thank you 400", "until Keep exploring 400", "frames 40", "screen");
 			string[] screens = output.Split("> screen");
 			Assert.Contains("\"Ocean Live\" style=txt-ticker", screens[1]);
 			Assert.Contains("style=txt-countdown", screens[1]);
@@ -59,6 +70,11 @@ public class FeedsAndDisplayTests
 			Match avatar = Regex.Match(screens[3], "DrawTexture \\(\\d+,(\\d+),50,50\\) texture=http://127.0.0.1:\\d+/unity/img/sylvia.png");
 			Assert.True(avatar.Success, screens[3]);
 			Assert.InRange(int.Parse(avatar.Groups[1].Value), 0, 720 - 50);
+
+			// started after the end: the credits wait for the intro, and the follower strip goes
+			output = game.Play("until Keep exploring 3000", "frames 40", "screen");
+			Assert.True(output.IndexOf("Shared experience over") > output.IndexOf("Intro dive finished"));
+			Assert.DoesNotContain("People across the globe", output.Split("> screen")[1]);
 		}
 	}
 
@@ -70,14 +86,19 @@ public class FeedsAndDisplayTests
 			string output = game.Play("until Welcome 2000", "click 480 493", "frames 60", "js ViewWhaleCinematic", "until Save the Oceans 800", "screen",
 				"click Donate", "frames 5", "screen", "click Close", "frames 5",
 				// closing it without owning the whale's habitat travels back to an owned one
-				"click 965 155", "frames 300", "screen");
+				"click 965 155", "frames 300", "screen",
+				// the page reports a donation while the panel is up: panel and store close, and no second cinematic
+				"js ViewWhaleCinematic", "until Save the Oceans 800", "click Donate", "frames 5", "js UserDonated", "frames 100", "screen");
 			string[] screens = output.Split("> screen");
 			Assert.Contains("Whale migration cinematic finished", screens[0]);
 			Assert.Contains("tooltip=\"Donate\"", screens[1]);
 			Assert.Contains("StorePanel js: theStore.ShowDonate();", output);
 			Assert.Contains("\"StorePanel: ", screens[2]);
 			Assert.Contains("Arrived in Coral Reef (1)", screens[2]);
-			Assert.DoesNotContain("Save the Oceans", screens[3]);
+			Assert.DoesNotContain("\"Save the Oceans", screens[3]);
+			Assert.DoesNotContain("\"Save the Oceans", screens[4]);
+			Assert.DoesNotContain("\"StorePanel: ", screens[4]);
+			Assert.Contains("tooltip=\"Follow Fish\" style=randomcam", screens[4]);
 			lock (game.Server.Sync)
 				Assert.Empty(game.Server.FeedEvents);   // a guest's travels are not posted to the feeds
 		}
@@ -146,7 +167,7 @@ public class FeedsAndDisplayTests
 		return png;
 	}
 
-	static int BigEndian(byte[] data, int at)
+	internal static int BigEndian(byte[] data, int at)
 	{
 		return data[at] << 24 | data[at + 1] << 16 | data[at + 2] << 8 | data[at + 3];
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using StandInServer;
 using Xunit;
@@ -113,7 +114,7 @@ public class HudTests
 		using (var game = new Game())
 		{
 			string output = game.Play(Guest.Concat(new[] { "click Take Photo", "screen", "frames 3", "screen",
-				"click ok", "frames 20", "js FacebookGrantedPermission", "frames 20" }).ToArray());
+				"click ok", "frames 20", "js FacebookGrantedPermission", "frames 200", "screen" }).ToArray());
 			string[] screens = output.Split("> screen");
 			Assert.DoesNotContain("Take Photo", screens[1]);
 			Assert.Contains("\"Share your Photo!\"", screens[2]);
@@ -124,8 +125,13 @@ public class HudTests
 				SocialPost post = Assert.Single(game.Server.SocialPosts);
 				Assert.Equal("/me/photos", post.Path);
 				Assert.Equal("I took this great photo in elneDex!", post.Fields["message"]);
-				Assert.True(post.FileBytes > 0);
+				// the screen's pixels: opaque, where a new texture is clear
+				Assert.Equal((1280, 720), (FeedsAndDisplayTests.BigEndian(post.File, 16), FeedsAndDisplayTests.BigEndian(post.File, 20)));
+				using (var pixels = new ZLibStream(new MemoryStream(post.File, 41, post.File.Length - 57), CompressionMode.Decompress))
+					Assert.Equal(new byte[] { 0, 0, 0, 0, 255 }, new[] { pixels.ReadByte(), pixels.ReadByte(), pixels.ReadByte(), pixels.ReadByte(), pixels.ReadByte() }.Select(b => (byte)b));
 			}
+			// once shared the panel is closed: the idle HUD fades
+			Assert.Contains("style=randomcam alpha=0\n", screens[3].Replace("\r", ""));
 		}
 	}
 
@@ -134,11 +140,14 @@ public class HudTests
 	{
 		using (var game = new Game())
 		{
-			string output = game.Play(Guest.Concat(new[] { "frames 200", "screen", "click 640 400", "frames 60", "screen" }).ToArray());
+			// a click while the cursor fades out, then no input: it fades out again
+			string output = game.Play(Guest.Concat(new[] { "frames 200", "screen", "click 640 400", "frames 60", "screen",
+				"frames 35", "click 500 300", "frames 300", "screen" }).ToArray());
 			string[] screens = output.Split("> screen");
 			Assert.Contains("style=randomcam alpha=0\n", screens[1].Replace("\r", ""));
 			Assert.Contains("texture=normalCursor alpha=0.01", screens[1]);
 			Assert.Contains("style=randomcam\n", screens[2].Replace("\r", ""));
+			Assert.Contains("texture=normalCursor alpha=0.01", screens[3]);
 		}
 	}
 }

@@ -12,7 +12,7 @@ public class UpdateAndErrorTests
 		return output.Split("> screen\n")[n].Split("\n> ")[0];
 	}
 
-	// Job 2: the update check.
+	// The update check.
 	[Fact]
 	public void NewerOptionalBuildIsOfferedAndLaterOrInstallAct()
 	{
@@ -67,7 +67,7 @@ public class UpdateAndErrorTests
 		}
 	}
 
-	// Job 18: the fatal-error dialog.
+	// The fatal-error dialog.
 	[Fact]
 	public void FailedRequiredRequestShowsTheErrorBox()
 	{
@@ -109,7 +109,7 @@ public class UpdateAndErrorTests
 		}
 	}
 
-	// Job 19: network status. The status poll runs every 200 frames (10 s).
+	// The network status. The status poll runs every 200 frames (10 s).
 	[Fact]
 	public void LostConnectionImageShowsWhileTheServerIsAway()
 	{

@@ -1,5 +1,5 @@
 // Stands in for the engine's player (the host program): creates the start object, runs frames of
-// the stand-in engine and takes commands from stdin, one a line (see PLAN.md). Log lines and the
+// the stand-in engine and takes commands from stdin, one a line (see README.md). Log lines and the
 // commands' answers go to stdout; each command is echoed as "> command" first.
 using System;
 using System.Linq;

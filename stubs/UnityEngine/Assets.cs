@@ -1,6 +1,7 @@
 // Part of the engine stand-in (UnityEngine is not rebuilt here): assets. Nothing is rendered or
-// played, so textures keep only their size, and what a scene or the Resources folder would hold is
-// a blank placeholder named after what was asked for.
+// played, so a texture's pixels are blank until they are set (an image gives only its size, the
+// screen is black), and what a scene or the Resources folder would hold is a blank placeholder
+// named after what was asked for.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -18,11 +19,44 @@ namespace UnityEngine
 	{
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
+		// Row by row from the bottom, as the engine keeps them.
+		Color[] pixels;
+
+		Color[] Pixels()
+		{
+			if (pixels == null || pixels.Length != width * height)
+				pixels = new Color[width * height];
+			return pixels;
+		}
+
+		public Color[] GetPixels() { return (Color[])Pixels().Clone(); }
+
+		public void SetPixels(Color[] colors)
+		{
+			if (colors.Length != width * height)
+				throw new ArgumentException("SetPixels: " + colors.Length + " colors for a " + width + "x" + height + " texture");
+			pixels = (Color[])colors.Clone();
+		}
+
+		// Reads a rectangle of the screen into the texture at (destX, destY); nothing is rendered,
+		// so the screen is black.
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			Color[] to = Pixels();
+			for (int y = 0; y < (int)source.height && destY + y < height; y++)
+				for (int x = 0; x < (int)source.width && destX + x < width; x++)
+					to[(destY + y) * width + destX + x] = Color.black;
+		}
+
+		// The engine uploads the pixels to the graphics card; there is none here.
+		public void Apply() { }
+
 		// Reads the size from a PNG or JPEG header; other bytes give false, as the engine does.
 		public bool LoadImage(byte[] data)
 		{
 			if (data == null || data.Length < 24)
 				return false;
+			pixels = null;
 			if (data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
 			{
 				width = BigEndian(data, 16, 4);
@@ -54,7 +88,7 @@ namespace UnityEngine
 			return value;
 		}
 
-		// A blank (transparent) PNG of the texture's size.
+		// An RGBA PNG of the texture's pixels, its top row first.
 		public byte[] EncodeToPNG()
 		{
 			MemoryStream png = new MemoryStream();
@@ -67,11 +101,28 @@ namespace UnityEngine
 			Chunk(png, "IHDR", header);
 			MemoryStream pixels = new MemoryStream();
 			using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Optimal, true))
-				z.Write(new byte[(width * 4 + 1) * height]);
+			{
+				Color[] colors = Pixels();
+				byte[] row = new byte[width * 4 + 1];
+				for (int y = height - 1; y >= 0; y--)
+				{
+					for (int x = 0; x < width; x++)
+					{
+						Color c = colors[y * width + x];
+						row[1 + x * 4] = Byte(c.r);
+						row[2 + x * 4] = Byte(c.g);
+						row[3 + x * 4] = Byte(c.b);
+						row[4 + x * 4] = Byte(c.a);
+					}
+					z.Write(row);
+				}
+			}
 			Chunk(png, "IDAT", pixels.ToArray());
 			Chunk(png, "IEND", new byte[0]);
 			return png.ToArray();
 		}
+
+		static byte Byte(float channel) { return (byte)Math.Round(Mathf.Clamp01(channel) * 255f); }
 
 		static void Put(byte[] to, int at, int value)
 		{

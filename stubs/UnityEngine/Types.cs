@@ -77,13 +77,14 @@ namespace UnityEngine
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 	}
 
-	// Engine time moves by a fixed step of 0.05 s a frame.
+	// Engine time moves by a fixed step of 0.05 s a frame; the real time is the wall clock's.
 	public static class Time
 	{
 		internal const float step = 0.05f;
+		static readonly System.Diagnostics.Stopwatch sinceStartup = System.Diagnostics.Stopwatch.StartNew();
 		public static float time { get { return frameCount * step; } }
 		public static float deltaTime { get { return step; } }
-		public static float realtimeSinceStartup { get { return time; } }
+		public static float realtimeSinceStartup { get { return (float)sinceStartup.Elapsed.TotalSeconds; } }
 		public static int frameCount { get; internal set; }
 	}
 

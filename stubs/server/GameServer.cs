@@ -37,7 +37,7 @@ namespace StandInServer
 	public class Invite { public int UserId; public string ToEmail, ToName, Message; }
 	public class InviteReward { public int Id, UserId, FromUserId, VariantId; public DateTime? ClaimedAt; }
 	public class FeedEvent { public int Id, UserId; public string Type, Content, Metadata; public DateTime CreatedAt; }
-	public class SocialPost { public string Path; public Dictionary<string, string> Fields; public int FileBytes; }
+	public class SocialPost { public string Path; public Dictionary<string, string> Fields; public byte[] File; }
 	public class AvatarUpload { public int UserId; public byte[] Data; }
 	public class Spawn { public int VariantId; public DateTime At; }
 
@@ -516,7 +516,7 @@ namespace StandInServer
 
 			// The social site's calls (its base is pointed here by BLU_SOCIAL_SERVER)
 			Route("POST", "/me/(feed|photos)", (r, m) => {
-				SocialPost post = new SocialPost { Path = "/me/" + m.Groups[1].Value, Fields = new Dictionary<string, string>(r.Fields), FileBytes = r.File == null ? 0 : r.File.Length };
+				SocialPost post = new SocialPost { Path = "/me/" + m.Groups[1].Value, Fields = new Dictionary<string, string>(r.Fields), File = r.File };
 				SocialPosts.Add(post);
 				return Json(new JsonObject { ["id"] = "post_" + SocialPosts.Count, ["post_id"] = "post_" + SocialPosts.Count });
 			});
