@@ -135,14 +135,18 @@ public class FeedsAndDisplayTests
 		using (var game = new Game())
 		{
 			string image = Path.Combine(Path.GetDirectoryName(game.PrefsFile), "portrait.png");
-			File.WriteAllBytes(image, Png(1024, 768));
+			File.WriteAllBytes(image, Picture(1024, 768).EncodeToPNG());
 			game.Settings["BLU_FILE_WINDOW_PATH"] = image;
 			string output = game.Play("until Welcome 2000", "js ChooseAvatar", "frames 20");
 			Assert.Contains("InventoryPanel js: invPanel.PopulateSettings();", output);
 			lock (game.Server.Sync)
 			{
 				AvatarUpload upload = Assert.Single(game.Server.AvatarUploads);
-				Assert.Equal((512, 384), (BigEndian(upload.Data, 16), BigEndian(upload.Data, 20)));
+				UnityEngine.Texture2D uploaded = new UnityEngine.Texture2D(2, 2);
+				Assert.True(uploaded.LoadImage(upload.Data));
+				Assert.Equal((512, 384), (uploaded.width, uploaded.height));
+				// the picture's colours where they were: green on the left, red on the right
+				Assert.Equal(Picture(512, 384).GetPixels(), uploaded.GetPixels());
 			}
 
 			// nothing chosen: the page hears that the upload failed, and nothing is sent
@@ -154,17 +158,12 @@ public class FeedsAndDisplayTests
 		}
 	}
 
-	// The head of a PNG file: signature and IHDR with the size (the engine reads no more).
-	static byte[] Png(int width, int height)
+	// A picture green on its left half and red on its right.
+	static UnityEngine.Texture2D Picture(int width, int height)
 	{
-		byte[] png = new byte[33];
-		new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(png, 0);
-		for (int i = 0; i < 4; i++)
-		{
-			png[16 + i] = (byte)(width >> (24 - 8 * i));
-			png[20 + i] = (byte)(height >> (24 - 8 * i));
-		}
-		return png;
+		UnityEngine.Texture2D picture = new UnityEngine.Texture2D(width, height);
+		picture.SetPixels(Enumerable.Range(0, width * height).Select(i => i % width < width / 2 ? new UnityEngine.Color(0, 1, 0) : new UnityEngine.Color(1, 0, 0)).ToArray());
+		return picture;
 	}
 
 	internal static int BigEndian(byte[] data, int at)

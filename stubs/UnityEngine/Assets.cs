@@ -1,11 +1,12 @@
 // Part of the engine stand-in (UnityEngine is not rebuilt here): assets. Nothing is rendered or
-// played, so a texture's pixels are blank until they are set (an image gives only its size, the
+// played, so a texture's pixels are blank until they are set or an image is decoded into them (the
 // screen is black), and what a scene or the Resources folder would hold is a blank placeholder
 // named after what was asked for.
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Reflection;
+using StbImageSharp;
 
 namespace UnityEngine
 {
@@ -51,41 +52,30 @@ namespace UnityEngine
 		// The engine uploads the pixels to the graphics card; there is none here.
 		public void Apply() { }
 
-		// Reads the size from a PNG or JPEG header; other bytes give false, as the engine does.
+		// Decodes a PNG or JPEG into the texture's size and pixels; other bytes give false, as the
+		// engine does.
 		public bool LoadImage(byte[] data)
 		{
-			if (data == null || data.Length < 24)
-				return false;
-			pixels = null;
-			if (data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
+			ImageResult image;
+			try
 			{
-				width = BigEndian(data, 16, 4);
-				height = BigEndian(data, 20, 4);
-				return true;
+				image = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha);
 			}
-			if (data[0] != 0xFF || data[1] != 0xD8)
-				return false;
-			for (int i = 2; i + 9 < data.Length;)
+			catch (Exception)
 			{
-				if (data[i] != 0xFF) { i++; continue; }
-				byte marker = data[i + 1];
-				if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+				return false;
+			}
+			width = image.Width;
+			height = image.Height;
+			Color[] colors = new Color[width * height];
+			for (int y = 0; y < height; y++)
+				for (int x = 0; x < width; x++)
 				{
-					height = BigEndian(data, i + 5, 2);
-					width = BigEndian(data, i + 7, 2);
-					return true;
+					int at = ((height - 1 - y) * width + x) * 4;
+					colors[y * width + x] = new Color(image.Data[at] / 255f, image.Data[at + 1] / 255f, image.Data[at + 2] / 255f, image.Data[at + 3] / 255f);
 				}
-				i += 2 + BigEndian(data, i + 2, 2);
-			}
-			return false;
-		}
-
-		static int BigEndian(byte[] data, int at, int count)
-		{
-			int value = 0;
-			for (int i = 0; i < count; i++)
-				value = (value << 8) | data[at + i];
-			return value;
+			pixels = colors;
+			return true;
 		}
 
 		// An RGBA PNG of the texture's pixels, its top row first.
