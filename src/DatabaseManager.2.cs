@@ -256,8 +256,8 @@ public class DatabaseManager
 				// derive the percentage from the weight field
 				SphereData sphereDataForVariant = SphereDataManager.GetData(sphere_id);
 				// percentage = weight / sphere total weight, e.g. weight 25 in a sphere totalling
-				// 200 gives 0.125. A zero total gives 0 and avoids dividing by zero.
-				if (sphereDataForVariant.totalVariantWeight > 0) {
+				// 200 gives 0.125. A sphere with no data or a zero total gives 0.
+				if (sphereDataForVariant != null && sphereDataForVariant.totalVariantWeight > 0) {
 					found_item_data.percentage = ((float)found_item_data.weight / (float)sphereDataForVariant.totalVariantWeight);
 				} else {
 					found_item_data.percentage = 0.0f;
@@ -340,8 +340,7 @@ public class DatabaseManager
 							InfoData infoData = new InfoData();
 							infoData.latinName = JSONObject.Lookup(info_json_data, "latin_name");
 							infoData.infoTxt = JSONObject.Lookup(info_json_data, "info_txt");
-							// isCausePartner is read from the info_txt field as a boolean.
-							infoData.isCausePartner = JSONObject.LookupBool(info_json_data, "info_txt");
+							infoData.isCausePartner = JSONObject.LookupBool(info_json_data, "is_cause_partner");
 							infoData.causePartnerIconURL = JSONObject.Lookup(info_json_data, "cause_partner_icon_url");
 							infoData.causePartnerTxt = JSONObject.Lookup(info_json_data, "cause_partner_txt");
 							infoData.endangeredSpeciesTxt = JSONObject.Lookup(info_json_data, "endangered_species_txt");
@@ -356,19 +355,19 @@ public class DatabaseManager
 					JSONObject version_obj = variant_obj.GetField("version");
 				
 					// version object
-					JSONObject metadataObj = version_obj.GetField("metadata");
+					JSONObject metadataObj = (version_obj == null) ? null : version_obj.GetField("metadata");
 					// version may be an object or an array; for an array the first entry's
 					// metadata is used.
-					if (metadataObj == null && version_obj.list.Count > 0)
+					if (metadataObj == null && version_obj != null && version_obj.list.Count > 0)
 					{
 						metadataObj = ((JSONObject)version_obj.list[0]).GetField("metadata");
 					}
-					JSONObject versionFiles = metadataObj.GetField("files");
+					JSONObject versionFiles = (metadataObj == null) ? null : metadataObj.GetField("files");
 					
 					found_item_data.bundleURL = JSONObject.Lookup(versionFiles, "unity");
-					// Throws if the version files have no unity entry, so a variant without a
-					// bundle aborts the rest of this list.
-					found_item_data.bundleURL = found_item_data.bundleURL.Replace("\\", string.Empty);
+					// A variant without a bundle keeps a null bundleURL, and the rest of this list goes on.
+					if (found_item_data.bundleURL != null)
+						found_item_data.bundleURL = found_item_data.bundleURL.Replace("\\", string.Empty);
 					
 					// Marks set entries that reference this variant as data-local and may fire
 					// AllItemDataLocal delegates.
@@ -507,7 +506,7 @@ public class DatabaseManager
 						InfoData infoData = new InfoData();
 						infoData.latinName = JSONObject.Lookup(info_json_data, "latin_name");
 						infoData.infoTxt = JSONObject.Lookup(info_json_data, "info_txt");
-						infoData.isCausePartner = JSONObject.LookupBool(info_json_data, "info_txt");
+						infoData.isCausePartner = JSONObject.LookupBool(info_json_data, "is_cause_partner");
 						infoData.causePartnerIconURL = JSONObject.Lookup(info_json_data, "cause_partner_icon_url");
 						infoData.causePartnerTxt = JSONObject.Lookup(info_json_data, "cause_partner_txt");
 						infoData.endangeredSpeciesTxt = JSONObject.Lookup(info_json_data, "endangered_species_txt");
@@ -560,9 +559,10 @@ public class DatabaseManager
 					}
 					if (metadataObj != null) {
 						JSONObject versionFiles = metadataObj.GetField("files");
-						// versionFiles is not checked for null.
+						// versionFiles may be null; Lookup then gives null.
 						itemDataToReturn.bundleURL = JSONObject.Lookup(versionFiles, "unity");
-						itemDataToReturn.bundleURL = itemDataToReturn.bundleURL.Replace("\\", string.Empty);
+						if (itemDataToReturn.bundleURL != null)
+							itemDataToReturn.bundleURL = itemDataToReturn.bundleURL.Replace("\\", string.Empty);
 						
 						CollectionSetSingleAssetReceived(variant_id);
 					}
@@ -2127,6 +2127,8 @@ public class DatabaseManager
 	public static void UpdateOwnedItems(System.Collections.ArrayList newOwnedItems)
 	{
 		int numNewOwnedItems = 0;
+		// UpdateSingularOwnedItem starts the moment for a new critter, so look at it beforehand.
+		bool momentWasActive = ownershipMomentActive;
 		
 		foreach(System.Collections.Hashtable item in newOwnedItems)
 		{
@@ -2135,7 +2137,7 @@ public class DatabaseManager
 		
 		// die if you added a new thing and we've initialized the system, otherwise
 		// just die and init
-		if (numNewOwnedItems > 0 && ownedItemsInited && !ownershipMomentActive)
+		if (numNewOwnedItems > 0 && ownedItemsInited && !momentWasActive)
 		{
 			ownershipMomentActive = true;
 			ownershipMomentWillBeActive = false;

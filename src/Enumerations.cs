@@ -53,8 +53,8 @@ public enum MonthType {
 	Jul		= 7,
 	Aug		= 8,
 	Sep		= 9,
-	Nov		= 10,
-	Oct		= 11,
+	Oct		= 10,
+	Nov		= 11,
 	Dec		= 12
 }
 

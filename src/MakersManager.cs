@@ -44,12 +44,12 @@ public class MakersManager
         JSONObject avatarObject = maker_json.GetField( "avatar" );
         string avatarString = null;
         
-        if (avatarObject.type == JSONObject.Type.OBJECT) 
+        if (avatarObject != null && avatarObject.type == JSONObject.Type.OBJECT) 
         {
 
             avatarString = JSONObject.Lookup( avatarObject, "small" );
             user.avatarSmallIconUrl = avatarString.Replace("\\",string.Empty);
-        } else if (avatarObject.type == JSONObject.Type.STRING)
+        } else if (avatarObject != null && avatarObject.type == JSONObject.Type.STRING)
         {
             avatarString = JSONObject.Lookup( maker_json, "avatar" );
             avatarString = avatarString.Replace( "%s", "small");

@@ -364,7 +364,7 @@ public class UserManager : MonoBehaviour
     //Take jsondata from user/tags/idonly and store in user variable
     public void LoadTagData(JSONObject json)
     {
-        PelranoLog.Ben("UserManager - JSONReceivedFunc - LoadTagData - " + json.print(false));
+        PelranoLog.Ben("UserManager - JSONReceivedFunc - LoadTagData - " + (json == null ? "null" : json.print(false)));
 
         // Since this can be called twice during an award of points, we need to check if we didn't get a
         // null back, and not try to add tag variant IDs twice.
@@ -389,7 +389,7 @@ public class UserManager : MonoBehaviour
     /// </summary>
     public void LoadSocialTagData(JSONObject json)
     {
-        PelranoLog.Ben("UserManager - JSONReceivedFunc - LoadSocialTagData - " + json.print(false));
+        PelranoLog.Ben("UserManager - JSONReceivedFunc - LoadSocialTagData - " + (json == null ? "null" : json.print(false)));
 
         if (MyUser.taggedOwnedIDs.Count > 0)
         {
