@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using System.Net.Http;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -74,6 +76,23 @@ public class WorldTests
 			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("Camera follows Blue Tang", output);
 			Assert.Matches("Box \\(.*\\) \"FishInfoPanel", output.Split("> screen")[1]);
+
+			// the maker has no avatar, and a set holds a whole item whose critter has no bundle and
+			// lives in a sphere the client has no data of: the lists still fill; a critter owned
+			// while playing is told to the population at once
+			lock (game.Server.Sync)
+			{
+				foreach (JsonNode variant in game.Server.Variants)
+					variant["maker"].AsObject().Remove("avatar");
+				JsonObject mandarin = game.Server.Variants.First(v => (int)v["id"] == 107).AsObject();
+				mandarin.Remove("version");
+				mandarin["sphereid"] = 3;
+				game.Server.Sets[0]["content"].AsArray().Add(new JsonObject { ["type"] = "item", ["typeid"] = 17 });
+			}
+			output = game.Play("until Marina 2000", "frames 300", (Action)(() => owned = Regex.Match(new HttpClient().PostAsync("http://127.0.0.1:" + game.Port
+				+ "/api/itemvariants/addowned/103/foruser/1001.json", new StringContent("mode=graffiti")).Result.Content.ReadAsStringAsync().Result, "\"userownedvariantid\":(\\d+)").Groups[1].Value), "frames 800");
+			Assert.DoesNotContain("Exception", output);
+			Assert.Matches("Owned critters changed \\(1\\)(.*\\n)*.*Critter Golden Seahorse \\(variant 103, owned " + owned + ", .*\\n.*Ownership moment of owned critter " + owned, output);
 		}
 	}
 
