@@ -300,12 +300,12 @@ public class JSBridge
     
     public static void AvatarUploadedWebSuccess( )
     {
-        ExecuteJavascript( " if ( typeof( elneDex ) != 'undefined' && elneDex ) { elneDex.AvatarUploadFailed.Raise(); }", null );
+        ExecuteJavascriptInPanel( "Inventory", "invPanel.PopulateSettings();" );
     }
     
     public static void AvatarUploadedWebFailure( )
     {
-        ExecuteJavascriptInPanel( "Inventory", "invPanel.PopulateSettings();" );
+        ExecuteJavascript( " if ( typeof( elneDex ) != 'undefined' && elneDex ) { elneDex.AvatarUploadFailed.Raise(); }", null );
     }
     
     public static void FacebookDeniedPermission(object sender, UWK.BridgeEventArgs args)

@@ -1251,7 +1251,7 @@ public class NetworkManager : MonoBehaviour
 			Request save_messagedata_request = new Request("POST",url,form);
 			save_messagedata_request.Send();
 			while (!save_messagedata_request.isDone) { yield return null; }
-			if (NetworkError(save_messagedata_request.exception, url, false)) {
+			if (NetworkError(save_messagedata_request, false)) {
 				log.Error("Error attempting to save message data.");
 				yield break;
 			}

@@ -45,6 +45,13 @@ public class MessageTests
 			Assert.Contains("\"signup for a FREE account\" style=txt-title", game.Play("until Welcome 2000", "click signup", "frames 60", "screen"));
 			File.Delete(game.PrefsFile);
 			Assert.Contains("\"login\" style=txt-title", game.Play("until Welcome 2000", "click login", "frames 60", "screen"));
+
+			// the server refuses the intro's progress: the save is not taken as done
+			File.Delete(game.PrefsFile);
+			game.Server.FailPaths["/api/missions/progress/1.json"] = 500;
+			output = game.Play("until Welcome 2000", Guest, "frames 60");
+			Assert.Contains("Error attempting to save message data.", output);
+			Assert.DoesNotContain("SaveMessageDataNetworkCallComplete", output);
 		}
 	}
 
