@@ -30,13 +30,15 @@ public class ClientSettingsDataManager
                 return;
             }
 
-            settings = request1.response.Object;
+            Hashtable parsed = request1.response.Object;
 
-            if (settings == null)
+            if (parsed == null)
             {
                 Debug.LogWarning("Could not parse client settings!");
                 return;
             }
+
+            settings = parsed;
 
             inited = true;
 

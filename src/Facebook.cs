@@ -16,8 +16,8 @@ public class Facebook
 	private static string graphURL = Environment.GetEnvironmentVariable("BLU_SOCIAL_SERVER") ?? "https://graph.facebook.com";
 
 	/// <summary>
-	/// Fails on a transport exception or when the response carries an "error" field. The error
-	/// message is logged only if present.
+	/// Fails on a transport exception, a body that is no JSON object, or when the response carries
+	/// an "error" field. The error message is logged only if present.
 	/// </summary>
 	public static bool Succeeded(HTTP.Request request)
 	{
@@ -29,6 +29,10 @@ public class Facebook
 		}
 		
 		Hashtable response = request.response.Object;
+		if (response == null)
+		{
+			return false;
+		}
 		if (response["error"] != null)
 		{
 			Hashtable errorHastable = (Hashtable)response["error"];

@@ -200,7 +200,7 @@ public class NetworkManager : MonoBehaviour
 			switch (serverLocation.ToLower()) {
 			case "local":
 				serverTarget = ServerTarget.CUSTOMBELOW;
-				customBaseURL = System.Environment.GetEnvironmentVariable("BLU_LOCAL_SERVER");
+				customBaseURL = System.Environment.GetEnvironmentVariable("BLU_LOCAL_SERVER") ?? customBaseURL;
 				customBaseAssetsURL = customBaseURL + "/localfiles/public/";
 				break;
 			case "dev":
@@ -1450,7 +1450,6 @@ public class NetworkManager : MonoBehaviour
 			if (NetworkError(image_Bundle_Request.error, image_url_final, false)) {
 				break;
 			}			
-			netCallFinished++;
 			click_data.userImg = image_Bundle_Request.texture;
 		}
 	}	

@@ -88,7 +88,13 @@ public class SyncManager : MonoBehaviour
 		byte[] fileData = File.ReadAllBytes(path_and_file);
 		// The 4x4 size is a placeholder; LoadImage replaces it with the image size.
 		Texture2D tex = new Texture2D(4, 4);
-		tex.LoadImage(fileData);
+		if(!tex.LoadImage(fileData))
+		{
+			Destroy(tex);
+			if(UploadImageCompleted != null)
+				UploadImageCompleted(ImageUploadResult.Failure);
+			return;
+		}
 		
 		const int maxDimension = 512;
 		if(tex.width > maxDimension || tex.height > maxDimension)
@@ -119,6 +125,7 @@ public class SyncManager : MonoBehaviour
 			if(NetworkManager.Singleton.NetworkError(request_, false))
 			{
 				log.Error("Error uploading user avatar to s3.");
+				Destroy(tex);
 				if(UploadImageCompleted != null)
 					UploadImageCompleted(ImageUploadResult.Failure);
 				return;

@@ -506,6 +506,7 @@ public class UpdateManager : PelranoBehavior
 
     void Completed(object sender, AsyncCompletedEventArgs e)
     {
+        ((WebClient)sender).Dispose();
         if (showDownloadProgress) {
             GUIGraffitiManager.SetLoadingPercentageActive(false);
         }
