@@ -53,8 +53,8 @@ public class FadeObject : MonoBehaviour {
 	
 		void Update(){
 		
-	// Both fade branches can run in one frame, because DisplayObject clears fading down when it
-	// starts fading up.
+	// Only one fade branch runs in a frame: DisplayObject clears fading down when it starts
+	// fading up, and forceFadeDown clears fading up.
 	if (!objIsOpaque && !objIsTransparent){
 	if (objIsFadingDown){
 						currentAlpha = fadeValue;
@@ -108,6 +108,7 @@ public class FadeObject : MonoBehaviour {
 	
 	public void forceFadeDown(){
 		objIsOpaque = false;
+		objIsFadingUp = false;
 		objIsFadingDown = true;
 	}
 }

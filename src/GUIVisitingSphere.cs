@@ -80,6 +80,11 @@ public class GUIVisitingSphere : GUIManagerBase
 
     public void UserDataReceived(int userId, UserData user)
     {
+        // A visit closed or replaced meanwhile keeps its banner hidden.
+        if (userId != userID)
+        {
+            return;
+        }
         // With no user, setup never completes, so the banner stays hidden.
         if (user == null)
         {
@@ -90,9 +95,9 @@ public class GUIVisitingSphere : GUIManagerBase
         username = user.nickname;
         if (!string.IsNullOrEmpty(user.avatarSmallIconUrl))
         {
-            // The banner appears only when the texture callback runs. A null texture keeps the
-            // default avatar.
-            NetworkManager.Singleton.LoadTextureObject(user.avatarSmallIconUrl, _SetupInfoPanel);
+            // The banner appears only when the texture callback runs, for a visit still open. A
+            // null texture keeps the default avatar.
+            NetworkManager.Singleton.LoadTextureObject(user.avatarSmallIconUrl, avatar => { if (userId == userID) _SetupInfoPanel(avatar); });
         }
         else
         {

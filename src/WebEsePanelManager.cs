@@ -22,8 +22,8 @@ public class Panel
     }
 
     /// <summary>
-    /// Restores the active state saved by Load and unsubscribes, so each Load handles exactly one
-    /// finish event.
+    /// Restores the active state saved by Load, keeping a panel shown meanwhile active, and
+    /// unsubscribes, so each Load handles exactly one finish event.
     /// </summary>
     private void LoadFinished(UWKView theView)
     {
@@ -32,7 +32,7 @@ public class Panel
             Debug.LogError("Mismatched view objects.");
         }
 
-        view.View.Active = previousActiveState;
+        view.View.Active = previousActiveState || view.Visible;
         view.View.LoadFinished -= LoadFinished;
 
         Loaded = true;
@@ -40,7 +40,7 @@ public class Panel
 
     /// <summary>
     /// The view is activated during loading so the page can finish, then returned to its earlier
-    /// state.
+    /// state, or left active if the panel was shown meanwhile.
     /// </summary>
     public void Load()
     {
