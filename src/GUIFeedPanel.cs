@@ -238,6 +238,7 @@ public class GUIFeedPanel : GUIManagerBase
         feedIconVertBuffer = (btnHeight - feedIconHeight) / 2;
 				
 				PelranoLog.Ben("FEED - START");
+				isFeedRunning = true;
 				feedPanelFader.alpha = 0;
 				feedPanelFader.fadeInTime = 1;
 				GUIMasterManager.Render += DrawFeedPanel;
@@ -265,9 +266,19 @@ public class GUIFeedPanel : GUIManagerBase
 						GUIMasterManager.Render -= DrawFeedPanel;
 						FeedPanelDestroyed();
 						isFeedRunning = false;
-						// Resetting the index and the added-user list lets the same messages show
-						// again on the next run.
+						// Resetting the index, the loaded flag and the added-user list lets the same
+						// messages show again on the next run.
 						messageMasterListIndex = 0;
+						isFeedLoaded = false;
+						// The avatars go with their messages, and any still coming in are ignored.
+						foreach (Hashtable m in feedMessages)
+						{
+								if (m["AvatarImg"] != null) {
+										Destroy((Texture2D) m["AvatarImg"]);
+										m["AvatarImg"] = null;
+								}
+						}
+						topFeedID = masterFeedID + 1;
 						feedMessages.Clear();	
 						messageMasterAddedList.Clear();
 				});
@@ -275,11 +286,12 @@ public class GUIFeedPanel : GUIManagerBase
 		}
 		
 		/// <summary>
-		/// Runs every messageHoldInterval for as long as the panel lives. It only starts scrolling
+		/// Runs every messageHoldInterval until the panel is removed. It only starts scrolling
 		/// once there are more messages than fit on screen, and it holds off while culling.
 		/// </summary>
 		void MoveEventsUpwards()
 		{
+				if( !isFeedRunning ) return;
 				if( !isFeedCulling )
 				{
 						if( feedMessages.Count > messageDisplayCount )
@@ -354,7 +366,7 @@ public class GUIFeedPanel : GUIManagerBase
 					if (message.ContainsKey("countrycode") == false) message.Add("countrycode", null);
 					string countrycode  = (string)message["countrycode"];
 					if (countrycode != null && countrycode.Length > 0) {
-						if(countrycode.ToLower() != "us" || countrycode.ToLower() != "um")
+						if(countrycode.ToLower() != "us" && countrycode.ToLower() != "um")
 						{
 								message["CountryFlag"] = (Texture2D)Resources.Load("flags/" + countrycode.ToLower(), typeof(Texture2D));
 						}
