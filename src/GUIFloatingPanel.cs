@@ -628,16 +628,14 @@ public class GUIFloatingPanel : GUIManagerBase
 					}
 					PelranoLog.Ben("INVITE REWARD - AVATAR_URL == "+avatarURL);
 					
-					// The match key is the reward's userid, so the avatar lands on the first
-					// reward with that userid; other rewards from the same user keep the default
-					// image.
-					StartCoroutine(LoadAvatarForClaimedReward((int)inviteReward["userid"], avatarURL));
+					// The avatar lands on this reward, also when several share a userid.
+					StartCoroutine(LoadAvatarForClaimedReward(inviteReward, avatarURL));
 				});
 			}
 		});
 	}
 	
-	private IEnumerator LoadAvatarForClaimedReward(int user_id, string avatar_url)
+	private IEnumerator LoadAvatarForClaimedReward(Hashtable reward, string avatar_url)
 	{
 		PelranoLog.Ben("LoadAvatarForClaimedReward - avatar_url ="+avatar_url);
 		
@@ -655,11 +653,15 @@ public class GUIFloatingPanel : GUIManagerBase
 		}
 		Texture2D avatar = imageBundleRequest.texture;
 		
-		// myInviteRewards may have been replaced by a newer request while this download ran; the
-		// loop then searches the new list, whose userImg entries start null again.
+		// myInviteRewards may have been cleared or replaced by a newer request while this download
+		// ran; the avatar is then dropped, and the new list loads its own.
+		if(myInviteRewards == null)
+		{
+			yield break;
+		}
 		foreach(Hashtable inviteReward in myInviteRewards)
 		{
-			if((int)inviteReward["userid"] == user_id)
+			if(inviteReward == reward)
 			{
 				//MATCH
 				PelranoLog.Ben("FOUND CORRECT INVITE TO UPDATE REWARD INFO! = "+(int)inviteReward["userid"]);

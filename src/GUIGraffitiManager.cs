@@ -400,8 +400,8 @@ public class GUIGraffitiManager : GUIManagerBase
 		isInfoPanelsDisplayed = false;
 		toUpdateInfoPanels = false;
 		
-		// The stored setting is read as a flag: any value above 0 turns this toggle on.
-		toggleSound = UnityEngine.PlayerPrefs.GetInt(UserManager.AudioMuteSetting, 0) > 0 ? true : false;
+		// The stored setting is the mute flag: any value above 0 turns this toggle off.
+		toggleSound = UnityEngine.PlayerPrefs.GetInt(UserManager.AudioMuteSetting, 0) > 0 ? false : true;
 		log.Debug("Now this variable is used: "+toUpdateInfoPanels);
 		 // register with TravelCameraMode
         TravelCameraMode.Singleton.TravelFinished += ForceStopTravelingIcon;
@@ -521,8 +521,8 @@ public class GUIGraffitiManager : GUIManagerBase
 			if (drawLoadingScreen)
 				DrawLoadingScreen();
 			
-			// In intro mode the icon only shows during the travel camera; the general call at the
-			// end also draws it.
+			// In intro mode this draws the icon during the travel camera; the general call at the
+			// end then skips it.
 			if (displayLoadingIcon && CameraManager.IsInTravelCamera())
 			{	
 				GUI.color = new UnityEngine.Color(1,1,1,loadingIconAlpha);
@@ -752,7 +752,8 @@ public class GUIGraffitiManager : GUIManagerBase
 			DrawLostConnectionNotification();
 		}
 		
-		if (displayLoadingIcon)
+		// Not again when the intro branch above drew it in this pass.
+		if (displayLoadingIcon && !(is_in_intro_cam_mode && is_in_travel_mode))
 		{
 			GUI.color = new UnityEngine.Color(1,1,1,loadingIconAlpha);
 			DrawLoadingIcon();
@@ -4959,7 +4960,7 @@ public class GUIGraffitiManager : GUIManagerBase
 		
 		if (isFileAnAvatar) {
 
-			if (imageBundleRequest != null) {
+			if (imageBundleRequest.error == null) {
 				getInfoMakerPicture = imageBundleRequest.texture;
 			}
 			else {
@@ -4967,11 +4968,11 @@ public class GUIGraffitiManager : GUIManagerBase
 			}
 		}
 		else {
-			if (imageBundleRequest  != null) {
+			if (imageBundleRequest.error == null) {
 				getInfoSpeciesPicture = imageBundleRequest.texture;
 			}
 			else {
-				getInfoMakerPicture = GUIMasterManager.singleton.defaultFishImage;
+				getInfoSpeciesPicture = GUIMasterManager.singleton.defaultFishImage;
 			}
 		}
 	}

@@ -157,10 +157,9 @@ public class GUIMasterManager : MonoBehaviour
                 {
                     if (!CameraManager.IsInIntroCamMode())
                     {
-                        // feedAlpha is lowered by FadeElementDown each GUI event, not each frame,
-                        // so the fade runs faster than 0.9 per second while several events arrive
-                        // per frame.
-                        if (fadeFeedOut)
+                        // feedAlpha is lowered by FadeElementDown once a frame, on the Repaint
+                        // event, so the fade runs at 0.9 per second however many events arrive.
+                        if (fadeFeedOut && Event.current.type == EventType.Repaint)
                         {
                             feedAlpha = FadeElementDown(feedAlpha);
                         }

@@ -384,9 +384,8 @@ public class GUITopRow : GUIManagerBase
 				float imgHeight = 7f;
 				
 				float imgXPos = (nextCamXPos + (nextCamWidth/2)) - (imgWidth / 2);
-				// Unlike the X position, the Y adds the button height to its Y before halving, so
-				// the icon is centred on half the sum, not on the button's middle.
-				float imgYPos = ((nextCamYPos + nextCamHeight)/2) - (imgHeight/2);			
+				// Centred on the button's middle, as the X position is.
+				float imgYPos = (nextCamYPos + (nextCamHeight/2)) - (imgHeight/2);			
 				
 				GUI.DrawTexture(new Rect(imgXPos, imgYPos, imgWidth, imgHeight), cameraMiniFish);
 			}

@@ -15,6 +15,7 @@ public class GUITravel : GUIManagerBase
 		public static bool isDestinationPanelSetupComplete;
 		private int sphereDestinationID;
 		private bool loadingSphereImage;
+		private int loadingSphereImageID;
 		public Texture2D sphereImg;
 		public float sphereImgWidth;
 		public float sphereImgHeight;
@@ -79,11 +80,12 @@ public class GUITravel : GUIManagerBase
 	void LoadSphereImage()
 	{
 		// Blocks repeat requests while a texture load is in progress; the flag is cleared in
-		// _SetupDestinationPanel.
+		// _SetupDestinationPanel, which asks again for a destination set meanwhile.
 		if (loadingSphereImage)
 		{
 			return;
 		}
+		loadingSphereImageID = sphereDestinationID;
 		
 		SphereData sphere_purchased;
 		
@@ -193,6 +195,12 @@ public class GUITravel : GUIManagerBase
 		destinationTxtHeight = panelHeight;
 		
 		isDestinationPanelSetupComplete = true;
+		
+		// A destination set while this image loaded gets its own image; a closed panel asks for none.
+		if (sphereDestinationID != 0 && loadingSphereImageID != sphereDestinationID)
+		{
+			LoadSphereImage();
+		}
 	}
 	
 	void DrawDestinationPanel()

@@ -68,10 +68,11 @@ public class MouseCursor : MonoBehaviour {
 		} else {
 
 			if(!cursorIsFaded) {
-				cursorIsMoving = false;
 				// The flag keeps one timer running at a time. Without it, every still frame would
-				// start a new coroutine.
+				// start a new coroutine. Moving is cleared only as a timer starts, so a movement
+				// during the wait still counts when it ends.
 				if(!fadeTimerStart) {
+					cursorIsMoving = false;
 					PelranoLog.Ben("Start FADE TIMER");
 					StartCoroutine(StartFadeTimer());
 				}
