@@ -160,7 +160,7 @@ public class InfoPanelMessageManager : MonoBehaviour {
 
 			sideMessageList = request.response.Array;
 			// A response that is not a JSON array ends up here. The list stays null, and
-			// GetBasicMessageData would then fail on Count.
+			// GetBasicMessageData then finds no template.
 			if (sideMessageList == null)
 			{
 				Debug.LogWarning("Could not parse side message JSON!");
@@ -250,6 +250,10 @@ public class InfoPanelMessageManager : MonoBehaviour {
     private Hashtable GetBasicMessageData(string message_type) {
     	
     	PelranoLog.Ben("GetBasicMessageData - " + message_type);
+    	// Null until the list has loaded, and after an answer that is not a list.
+    	if (sideMessageList == null) {
+    		return null;
+    	}
     	PelranoLog.Ben("sideMessageList COUNT - " + sideMessageList.Count);
     	foreach (Hashtable kvp in sideMessageList) {
     		if (message_type == (string)kvp["type"]) {

@@ -147,12 +147,16 @@ public class MessageManager : MonoBehaviour {
 			{
 				MessageObjectBase message = (MessageObjectBase)entry.Key.GetComponent(entry.Value);
 				
-				// Counts one pending re-add per current message. _MakeMessageAvailable decrements
-				// it, and _LoadMessages waits until it returns to 0.
-				singleton.removingCurrentMissionsBeforeSwitchingUser++;
 				PelranoLog.Ben("FORCE COMPLETE MISSION - " + message.MessageInfo.Title);
 				MessageDisplayManager.RemoveMessage(message.MessageInfo.ID);
-				singleton.MakeMessageAvailable(message.MessageInfo);
+				// Completable messages come back from the server's list, as above; only the others
+				// are re-added here. Counts one pending re-add each: _MakeMessageAvailable
+				// decrements it, and _LoadMessages waits until it returns to 0.
+				if( !message.MessageInfo.CanComplete )
+				{
+					singleton.removingCurrentMissionsBeforeSwitchingUser++;
+					singleton.MakeMessageAvailable(message.MessageInfo);
+				}
 			}
 			
 			singleton.viewingCurrentMessageArray = false;
@@ -582,12 +586,6 @@ public class MessageManager : MonoBehaviour {
 	IEnumerator _InitMessage( MessageInfo new_message, MessageStatus status )
 	{	
 		DebugDisplay.AddDebugText("_INIT NEW message: " + new_message.Title);
-		// Checked before waiting so a message already on show is never created twice. A second
-		// call for the same message during the wait is not caught here.
-		if( IsMessageCurrent( new_message.ID ) )
-		{
-			yield break;
-		}
 		
 		
 		while( kickoffMessageInProgress || destroyingMessageInProgress || addingMessageInProgress  || modifyingAvailableMessageArray ||
@@ -595,6 +593,13 @@ public class MessageManager : MonoBehaviour {
 		{
 			yield return new WaitForSeconds(0.25f);
 			DebugDisplay.AddDebugText("WAITING TO Create MESSAGE - " + new_message.Title);
+		}
+		
+		// Checked after waiting, with no yield before the creation below, so a message already on
+		// show is never created twice, also when a second call for it came during the wait.
+		if( IsMessageCurrent( new_message.ID ) )
+		{
+			yield break;
 		}
 		
 		// Cleared again at the end of CreateCurrentMissionObject. Holding it across the creation
@@ -836,8 +841,8 @@ public class MessageManager : MonoBehaviour {
 		singleton.viewingCurrentMessageArray = true;
 		bool messageSet = false;
 		MessageObjectBase lastObjectsChecked = null;
-		// The outer loop repeats while the matched entry (or, with no match, the last entry) is
-		// flagged and has this ID, calling OnRemoval on it each time.
+		// The outer loop runs once: OnRemoval is called on the matched entry only, and only once,
+		// because its object may stay listed until a deferred removal runs.
 		while (!messageSet)
 		{
 			lastObjectsChecked = null;
@@ -857,11 +862,10 @@ public class MessageManager : MonoBehaviour {
 					}
 				}
 			}
-			if (lastObjectsChecked != null && lastObjectsChecked.isMessageBeingRemoved && lastObjectsChecked.MessageInfo.ID == messageID) {
+			if (lastObjectsChecked != null && lastObjectsChecked.isMessageBeingRemoved && lastObjectsChecked.MessageInfo.ID == messageID && lastObjectsChecked.MessageInfo.Status == MessageStatus.Loaded) {
 				lastObjectsChecked.OnRemoval();
-			} else {
-				messageSet = true;
 			}
+			messageSet = true;
 			singleton.viewingCurrentMessageArray = false;
 		}
 	}

@@ -112,8 +112,8 @@ public class SideMessageManager : MonoBehaviour
         if(NetworkManager.Singleton.NetworkError(request, false))
           return;
         
-        // sideMessageList stays null until this succeeds; the static creators iterate it, so they
-        // must not run before loading finishes.
+        // sideMessageList stays null until this succeeds; GetBasicMessageData finds no template
+        // until then.
         sideMessageList = request.response.Array;
         if(sideMessageList == null) {
           Debug.LogWarning("Could not parse side message JSON!");
@@ -391,6 +391,8 @@ public class SideMessageManager : MonoBehaviour
     Hashtable GetBasicMessageData(string message_type)
     {
       PelranoLog.Ben ("GetBasicMessageData - " + message_type);
+      if(sideMessageList == null)
+        return null;
       foreach (Hashtable msg in sideMessageList)
       {
         if(message_type == (string)msg["type"])

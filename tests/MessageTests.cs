@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using StandInServer;
 using Xunit;
 
@@ -57,6 +58,7 @@ public class MessageTests
 			lock (game.Server.Sync)
 				game.Server.Users.Add(new User { Id = 3001, Nickname = "Kai", Email = "kai@example.com", Password = "reef", Token = "kai-token", Spheres = new List<int> { 1 } });
 			LogIn(game, "kai@example.com", "reef");
+			game.Server.Missions.Add(JsonNode.Parse("{\"id\":11,\"type\":\"ProUpgradeSuccess\",\"name\":\"Welcome to Pro\",\"description\":\"\",\"metadata\":{\"priority\":1,\"width\":400,\"height\":200}}"));
 			Assert.Contains("until: found Follow some famous ocean lovers", game.Play("until Follow some famous ocean lovers 2000"));
 
 			// a guest logs in: the login success message, whose button closes it; then a new
@@ -66,12 +68,15 @@ public class MessageTests
 			string[] screens = game.Play("until Welcome 2000", Guest, "frames 60", "click Login", "frames 30", "click email", "frames 2",
 				Email, "type marina@example.com", Password, "type seahorse", Submit, "until Welcome back! 600", "screen", MessageOk, "frames 60", "screen",
 				(Action)(() => { lock (game.Server.Sync) game.Server.Users.Find(u => u.Id == 1001).NewFollowers.Add(2001); }),
-				"until New followers: 1 1400", "screen", "frames 200", "screen").Split("> screen");
+				"until New followers: 1 1400", "screen", "frames 200", "screen",
+				// the store page reports two upgrades at once: one message object for the one message
+				"js ProUpgrade", "js ProUpgrade", "until Welcome to Pro 600", MessageOk, "frames 60").Split("> screen");
 			Assert.Contains("\"You are logged in. Your habitats and critters are ready.\" style=txt-description", screens[1]);
 			Assert.Contains("style=ok", screens[1]);
 			Assert.DoesNotContain("Welcome back!", screens[2]);
 			Assert.Contains("\"New followers: 1\" style=txt-description", screens[3]);
 			Assert.DoesNotContain("New followers: 1", screens[4]);
+			Assert.Single(screens[4].Split('\n'), l => l.Contains("CREATED NEW MESSAGE: 11"));
 			lock (game.Server.Sync)
 				Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/api/missions/progress/3.json");   // login success is shown again next time
 		}
@@ -101,6 +106,21 @@ public class MessageTests
 			Assert.Contains("until: found You have 1 new followers", screens[2]);
 			Assert.DoesNotContain("new followers", screens[3]);
 			Assert.Contains("Arrived in Blue Whale (15)", screens[3]);
+		}
+	}
+
+	[Fact]
+	public void ASideMessageListThatIsNoListLosesNoTag()
+	{
+		using (var game = new Game())
+		{
+			LogIn(game, "marina@example.com", "seahorse");
+			game.Server.FailPaths["/api/1.0/data/side_messages.json"] = 200;   // an error object in place of the list
+			string output = game.Play("until Marina 2000", "js VisitUserSphere 2001", "until You are currently visiting 2000", "frames 200",
+				"click Follow Fish", "frames 60", "screen", "js UserGotPoints 25", "frames 20");
+			Assert.Contains("USER SOCIAL TAGGED VARIANT", output);
+			Assert.Contains("\"FishInfoPanel: http://127.0.0.1:" + game.Port + "/infopanel\"", output.Split("> screen")[1]);   // the tag goes on to the critter's info
+			Assert.DoesNotContain("NullReferenceException", output);
 		}
 	}
 
