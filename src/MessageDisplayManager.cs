@@ -93,20 +93,16 @@ public class MessageDisplayManager
 	{
 		// Unloaded messages are parked. A message that is already parked is not added a second
 		// time.
-		if( !new_message.messageLoaded && !loadingUserMessageArray.Contains(new_message) )
+		if( !new_message.messageLoaded )
 		{
-			DebugDisplay.AddDebugText("ADD TO LOADING MESSAGE ARRAY");
-			loadingUserMessageArray.Add(new_message);
+			if( !loadingUserMessageArray.Contains(new_message) )
+			{
+				DebugDisplay.AddDebugText("ADD TO LOADING MESSAGE ARRAY");
+				loadingUserMessageArray.Add(new_message);
+			}
 		}
 		else
 		{
-			// With nothing current, the message is appended without any duplicate or completed
-			// check.
-			if( currentUserMessageObject == null ){
-				activeUserMessageArray.Add(new_message);
-				return;
-			}
-			
 			//if the exact message is in the active array already, exit
 			if( activeUserMessageArray.Contains(new_message) )
 			{
@@ -117,6 +113,13 @@ public class MessageDisplayManager
 			if( completedUserMessageArray.Contains(new_message))
 			{
 				DebugDisplay.AddDebugText("USERMESSAGEMANAGER - adding same message as previously completed message - bail");
+				return;
+			}
+			
+			// With nothing current, the message is appended after the duplicate and completed
+			// checks, without the equality check below.
+			if( currentUserMessageObject == null ){
+				activeUserMessageArray.Add(new_message);
 				return;
 			}
 			// When a message is current and the active list is empty, a new message is dropped.
@@ -252,7 +255,7 @@ public class MessageDisplayManager
 			if (currentUserMessageObject.MessageInfo.ID != message_id || activeUserMessageArray.Count == 0) {
 				PelranoLog.Ben ("MessageDisplaymanager - Attempting to hide unassociated message - bail");
 			} else {
-				// Removes every occurrence, because the null-current path can add duplicates.
+				// Removes every occurrence of the current message.
 				while (MessageDisplayManager.activeUserMessageArray.Remove (MessageDisplayManager.currentUserMessageObject)) {
 					PelranoLog.Ben ("USERMESSAGEMANAGER - REMOVE MESSAGE++");
 				}

@@ -176,8 +176,7 @@ public class MOElneDexIntro : MessageObjectBase
 		// OnStart runs when the first dive begins, not when the display manager shows the message.
 		// OnRemoval unsubscribes it again.
 		ElneDexApp.FirstDiveInStart += new FirstDiveInStartDelegate (this.OnStart);
-		// This subscription is never removed here, so the prompt singleton keeps a reference to
-		// this object.
+		// OnRemoval unsubscribes this again, so a later prompt does not complete this message.
 		GUIFirstDiveInPrompt.Singleton.GUIFirstDiveInPromptDestroyed += new GUIFirstDiveInPromptDestroyedDelegate (this.OnRemoval);
 		PelranoLog.Ben ("GUI ACTIVE TUTORIAL - ENABLE - START BLU INTRO");
 		GUIStateManager.isTutorialActive = true;
@@ -223,6 +222,7 @@ public class MOElneDexIntro : MessageObjectBase
 			PelranoLog.Ben ("MOElneDexInto OnRemoval - MESSAGE INFO == NULL!!");
 		}
 		ElneDexApp.FirstDiveInStart -= new FirstDiveInStartDelegate (this.OnStart);
+		GUIFirstDiveInPrompt.Singleton.GUIFirstDiveInPromptDestroyed -= new GUIFirstDiveInPromptDestroyedDelegate (this.OnRemoval);
 	}
 }
 
@@ -414,9 +414,11 @@ public class MOUniqueRoamerArrival : MessageObjectBase
 		if (GUI.Button ( new Rect ( ok_btn_x_origin, ok_btn_y_origin, btnWidth, btnHeight ), new GUIContent( string.Empty, "NO HOVER" ), "ok"))
 		{
 			MessageDisplayManager.forceMessageFadingOut = true;
-			// MessageCallback is invoked without a null check. It runs before OnClick, and it runs
-			// on every click, including clicks during the fade-out.
-			this.messageInfo.MessageCallback();
+			// MessageCallback is optional. It runs before OnClick, on the first click only, as
+			// MOTextOnly's does.
+			if (!isMessageBeingRemoved && this.messageInfo.MessageCallback != null) {
+				this.messageInfo.MessageCallback();
+			}
 			OnClick();
 		}
 		if( !GUIMasterManager.IsTooltipSetup() )
@@ -573,8 +575,12 @@ public class MOWorldOceanDay : MessageObjectBase
 
 		}else if (toDelay){
 			PelranoLog.Ben ("MOWORLDOCEANDAY - DELAY MSG");
-			// The 30 s timer clears toDelay first, so the re-entry takes the display branch.
+			// The 30 s timer clears toDelay first, so the re-entry takes the display branch. Each
+			// tutorial-end event starts a timer; only the first to run finds toDelay still set.
 			TimingManager.setTimeout(30, delegate{
+				if (!toDelay) {
+					return;
+				}
 				toDelay = false;
 				SendMessageToDisplay();
 			});
@@ -607,9 +613,12 @@ public class MOWorldOceanDay : MessageObjectBase
 
 	public override void OnClick ()
 	{
-		this.isMessageBeingRemoved = true;
-		MessageDisplayManager.FadeCurrentMessageOut ();
-		base.OnClick ();
+		// A second click during the fade-out does not restart it.
+		if (!this.isMessageBeingRemoved) {
+			this.isMessageBeingRemoved = true;
+			MessageDisplayManager.FadeCurrentMessageOut ();
+			base.OnClick ();
+		}
 	}
 
 	public override void OnRemoval ()
