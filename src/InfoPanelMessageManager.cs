@@ -174,8 +174,8 @@ public class InfoPanelMessageManager : MonoBehaviour {
 
 	IEnumerator LoadSideMessageImages() {
     	PelranoLog.Ben("LOAD INFO PANEL SIDE MESSAGE IMAGES ENTERED");
-		// Icons load one at a time. A network error stops the loop, so later messages keep a null
-		// iconImg, and AllMessagesLoaded is not called.
+		// Icons load one at a time. A network error leaves that message's iconImg null, and the
+		// loop goes on to the next.
 		foreach (Hashtable msg in sideMessageList)
 		{
     	  msg.Add("iconImg",null);
@@ -190,7 +190,7 @@ public class InfoPanelMessageManager : MonoBehaviour {
 
 		  if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath, false)) {
 	    	PelranoLog.Ben("SIDE MESSAGE MANAGER - message icon img load - NETWORK ERROR");
-		    yield break;
+		    continue;
 		  }
 		 
 		  Texture2D temp = imageBundleRequest.texture;

@@ -139,9 +139,8 @@ public class SideMessageManager : MonoBehaviour
         
         if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath)) {
           PelranoLog.Ben ("SIDE MESSAGE MANAGER - message icon img load - NETWORK ERROR");
-          // One failed icon stops the whole loop, so AllMessagesLoaded and the SideMessagesLoaded
-          // callback never fire.
-          yield break;
+          // A failed icon stays null; the other icons still load and the callback still fires.
+          continue;
         }
         
         Texture2D temp = imageBundleRequest.texture;
