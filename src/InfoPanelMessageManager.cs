@@ -160,7 +160,7 @@ public class InfoPanelMessageManager : MonoBehaviour {
 
 			sideMessageList = request.response.Array;
 			// A response that is not a JSON array ends up here. The list stays null, and
-			// GetBasicMessageData would then fail on Count.
+			// GetBasicMessageData then finds no template.
 			if (sideMessageList == null)
 			{
 				Debug.LogWarning("Could not parse side message JSON!");
@@ -174,8 +174,8 @@ public class InfoPanelMessageManager : MonoBehaviour {
 
 	IEnumerator LoadSideMessageImages() {
     	PelranoLog.Ben("LOAD INFO PANEL SIDE MESSAGE IMAGES ENTERED");
-		// Icons load one at a time. A network error stops the loop, so later messages keep a null
-		// iconImg, and AllMessagesLoaded is not called.
+		// Icons load one at a time. A network error leaves that message's iconImg null, and the
+		// loop goes on to the next.
 		foreach (Hashtable msg in sideMessageList)
 		{
     	  msg.Add("iconImg",null);
@@ -190,7 +190,7 @@ public class InfoPanelMessageManager : MonoBehaviour {
 
 		  if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath, false)) {
 	    	PelranoLog.Ben("SIDE MESSAGE MANAGER - message icon img load - NETWORK ERROR");
-		    yield break;
+		    continue;
 		  }
 		 
 		  Texture2D temp = imageBundleRequest.texture;
@@ -250,6 +250,10 @@ public class InfoPanelMessageManager : MonoBehaviour {
     private Hashtable GetBasicMessageData(string message_type) {
     	
     	PelranoLog.Ben("GetBasicMessageData - " + message_type);
+    	// Null until the list has loaded, and after an answer that is not a list.
+    	if (sideMessageList == null) {
+    		return null;
+    	}
     	PelranoLog.Ben("sideMessageList COUNT - " + sideMessageList.Count);
     	foreach (Hashtable kvp in sideMessageList) {
     		if (message_type == (string)kvp["type"]) {

@@ -112,8 +112,8 @@ public class SideMessageManager : MonoBehaviour
         if(NetworkManager.Singleton.NetworkError(request, false))
           return;
         
-        // sideMessageList stays null until this succeeds; the static creators iterate it, so they
-        // must not run before loading finishes.
+        // sideMessageList stays null until this succeeds; GetBasicMessageData finds no template
+        // until then.
         sideMessageList = request.response.Array;
         if(sideMessageList == null) {
           Debug.LogWarning("Could not parse side message JSON!");
@@ -139,9 +139,8 @@ public class SideMessageManager : MonoBehaviour
         
         if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath)) {
           PelranoLog.Ben ("SIDE MESSAGE MANAGER - message icon img load - NETWORK ERROR");
-          // One failed icon stops the whole loop, so AllMessagesLoaded and the SideMessagesLoaded
-          // callback never fire.
-          yield break;
+          // A failed icon stays null; the other icons still load and the callback still fires.
+          continue;
         }
         
         Texture2D temp = imageBundleRequest.texture;
@@ -391,6 +390,8 @@ public class SideMessageManager : MonoBehaviour
     Hashtable GetBasicMessageData(string message_type)
     {
       PelranoLog.Ben ("GetBasicMessageData - " + message_type);
+      if(sideMessageList == null)
+        return null;
       foreach (Hashtable msg in sideMessageList)
       {
         if(message_type == (string)msg["type"])
