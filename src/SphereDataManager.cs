@@ -196,8 +196,8 @@ public class SphereDataManager
 		foreach(var foundResult in sphereData)
 		{
 			// Matches by substring of the bundle URL, so the first sphere whose URL contains the
-			// name wins.
-			if(foundResult.bundleURL.Contains(name))
+			// name wins. A sphere added by ID only has no URL yet and is skipped.
+			if(foundResult.bundleURL != null && foundResult.bundleURL.Contains(name))
 				return foundResult.sphereID;
 		}
 		return -1;
@@ -416,8 +416,8 @@ public class SphereDataManager
 				continue;
 			SphereData result = GetData(session_id);
 
-			// GetData can return null for an owned ID missing from sphereData, which throws here.
-			if(!result.traveledTo)
+			// An owned ID missing from sphereData (GetData returns null) is skipped.
+			if(result != null && !result.traveledTo)
 				notTraveledToIDs.Add(result.sphereID);
 		}
 		
@@ -427,7 +427,7 @@ public class SphereDataManager
 			ResetTraveledTo(false);
 			foreach(int session_id in UserManager.MyUser.OwnedSphereIds)
 			{
-				if(session_id == 15)
+				if(session_id == 15 || GetData(session_id) == null)
 					continue;
 			
 				notTraveledToIDs.Add(session_id);
@@ -487,7 +487,7 @@ public class SphereDataManager
 		if(forSaleCnt > 0 && cnt <= 0)
 		{
 			ResetNoVisitors();
-			return GetRandomForSaleSphereID();
+			return GetRandomForSaleSphereIDForVisitors();
 		}
 		
 		int randomPick = UnityEngine.Random.Range(0, cnt);
@@ -523,7 +523,7 @@ public class SphereDataManager
 		if(ownedCnt > 0 && cnt <= 0)
 		{
 			ResetNoVisitors();
-			return GetRandomOwnedSphereID();
+			return GetRandomOwnedSphereIDForVisitors();
 		}
 		
 		int randomPick = UnityEngine.Random.Range(0, cnt);

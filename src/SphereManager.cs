@@ -95,6 +95,7 @@ public class SphereManager
             {
 				bool first_found = false;
 			    int first_ownedID = -1;
+				int variant_id = postLoadSpawnVariantID; // PostLoadCritterFollow resets postLoadSpawnVariantID.
                 List<int>.Enumerator it = spawnOwnedIDs.GetEnumerator();
                 while (it.MoveNext())
                 {
@@ -105,7 +106,7 @@ public class SphereManager
 						first_found = true;
 						first_ownedID = it.Current;
 					} else {
-						WaldoManager.ForceAddAWaldo(postLoadSpawnVariantID, it.Current, true);
+						WaldoManager.ForceAddAWaldo(variant_id, it.Current, true);
 					}
                 }
 				// The first one gets switched back to as a follow cam, so we needn't respawn him. It can't be removed
@@ -218,10 +219,12 @@ public class SphereManager
 				startLoadingSphereID = SphereDataManager.GetAnyValidSphere(false); // Look for ANY sphere, even failed ones, since the user has nothing better.
 			}
 			// loadingSphereID is switched to the fallback so the commit in
-			// SphereInstanceLoadedFinished records the sphere actually loaded.
+			// SphereInstanceLoadedFinished records the sphere actually loaded, and the request is
+			// cleared, as it is loaded here without LoadingUserSphere.
 			if (startLoadingSphereID != -1) {
                 log.Warning("Could not load sphereID " + loadingSphereID + ". Switching aribtraily to sphere " + startLoadingSphereID);
                 loadingSphereID = startLoadingSphereID;
+                startLoadingSphereID = -1;
                 DownloadGround(loadingSphereID, SphereLoaded);
             } else {				
 				GameStateManager.FatalQuit("No owned spheres available (maybe offline?).\nCannot continue.");
@@ -336,8 +339,9 @@ public class SphereManager
         AudioClip audio_clip = (AudioClip)asset_bundle.mainAsset;
 
         // Level 0 marks a shared track, which always counts as current. For any other level,
-        // currency is decided when the download finishes. An Open track (level 3) that finishes
-        // after the user moved to sphere 4 is loaded but not flagged current.
+        // currency is decided when the download finishes. An Open track (level 3 or 8, the sphere
+        // it was loaded for) that finishes after the user moved to sphere 4 is loaded but not
+        // flagged current.
         int sphere_id = level == 0 ? currentSphereID : level;
         
         // SPECIAL CASE #4243: Intro tracks are loaded asynchronously while the game is running in parallel.
@@ -378,9 +382,10 @@ public class SphereManager
     }
 
     static private void LoadOpenAudioBundles() {
-        LoadSingleAudioTrack("Open_Ambient.unity3d", PelranoAudioTracks.Open_Ambient, PelranoAudioTrackLogic.Ambient, 1, 3);
-        LoadSingleAudioTrack("Open_Light.unity3d", PelranoAudioTracks.Open_Light, PelranoAudioTrackLogic.Light, 1, 3);
-        LoadSingleAudioTrack("Open_Predator.unity3d", PelranoAudioTracks.Open_Predator, PelranoAudioTrackLogic.Predator, 1, 3);
+        // Spheres 3 and 8 share this set, so it belongs to whichever of them is current.
+        LoadSingleAudioTrack("Open_Ambient.unity3d", PelranoAudioTracks.Open_Ambient, PelranoAudioTrackLogic.Ambient, 1, currentSphereID);
+        LoadSingleAudioTrack("Open_Light.unity3d", PelranoAudioTracks.Open_Light, PelranoAudioTrackLogic.Light, 1, currentSphereID);
+        LoadSingleAudioTrack("Open_Predator.unity3d", PelranoAudioTracks.Open_Predator, PelranoAudioTrackLogic.Predator, 1, currentSphereID);
     }
 
     static private void LoadCliffAudioBundles() {

@@ -482,6 +482,7 @@ public class WaldoManager : MonoBehaviour
             if (SnapshotSetup.takingSnapShot)
             {
                 yield return new WaitForSeconds(30f);
+                continue;
             }
 
             if (SphereManager.IsLoadingSphere() ||
@@ -490,6 +491,7 @@ public class WaldoManager : MonoBehaviour
                 SphereManager.GetCurrentSphere() == DatabaseManager.INSPIRATION_SPHERE_ID)
             {
                 yield return new WaitForSeconds(10f);
+                continue;
             }
 
             if (SimInstance.Instance.realTimeRunningSimInSphere > leMinInSphereTime)
