@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Net.Http;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -28,8 +29,16 @@ public class WorldTests
 	{
 		using (Game game = Marina())
 		{
+			// Marina also owns an open-water sphere (8), which shares the open-water tracks of sphere 3
+			JsonNode open = game.Server.Spheres[1].DeepClone();
+			open["sphereid"] = 8; open["name"] = "Open Water"; open["bundleurl"] = "unity/spheres/openwater.unity3d";
+			game.Server.Spheres.Add(open);
+			game.Server.Users.Find(u => u.Id == 1001).Spheres.Add(8);
 			string output = game.Play("until Marina 2000", "click Sandy Bottom", "until Traveling to Sandy Bottom 200",
-				"until You are Here 2000", "click The Cliff", "frames 5", "screen");
+				"until You are Here 2000", "frames 60", "click Open Water", "until Traveling to Open Water 200", "until You are Here 2000",
+				"click The Cliff", "frames 5", "screen");
+			Assert.Contains("Arrived in Open Water (8)", output);
+			Assert.Contains("Music: Open_Ambient", output);
 			Assert.Contains("until: found Traveling to Sandy Bottom", output);
 			Assert.Contains("Sphere loaded: Sandy Bottom (2)", output);
 			Assert.Contains("Arrived in Sandy Bottom (2)", output);
@@ -40,6 +49,21 @@ public class WorldTests
 			Assert.Contains("StorePanel js: theStore.ShowSpheres( 4 );", output);
 			Assert.Matches("Box \\(.*\\) \"StorePanel", output);
 			Assert.DoesNotContain("Traveling to The Cliff", output);
+		}
+	}
+
+	[Fact]
+	public void ASphereThatFailsToDownloadGivesWayToAnOwnedOneOnce()
+	{
+		using (Game game = Marina())
+		{
+			game.Server.FailPaths["/localfiles/public/unity/spheres/sandybottom.unity3d"] = 404;
+			string output = game.Play("until Marina 2000", "click Sandy Bottom", "until Traveling to Sandy Bottom 200", "frames 400");
+			string fallback = output.Substring(output.IndexOf("Could not load sphereID 2. Switching aribtraily to sphere 1"));
+			Assert.Contains("Arrived in Coral Reef (1)", fallback);
+			// the fallback is not loaded over again: its critters stay and the rules keep running
+			Assert.DoesNotContain("All critters removed", fallback);
+			Assert.DoesNotContain("Rule evaluations paused", fallback);
 		}
 	}
 
