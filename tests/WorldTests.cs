@@ -126,6 +126,25 @@ public class WorldTests
 	}
 
 	[Fact]
+	public void VisitorsAreNeverAskedForFromTheGalleryBase()
+	{
+		using (Game game = Marina())
+		{
+			// Coral Reef takes only visitors from elsewhere; The Cliff, the one sphere for sale to
+			// visit from, has none, and the gallery base is for sale too
+			foreach (JsonNode sphere in game.Server.Spheres)
+			{
+				int id = (int)sphere["sphereid"];
+				sphere["forsale"] = id == 4 || id == 5;
+				if (id == 1) { sphere["ownednativepercent"] = 0; sphere["ownednonnativepercent"] = 100; }
+			}
+			game.Play("until Marina 2000", "frames 2400");
+			Assert.True(Count(game, "GET", "/api/1.0/Roamers?nativesphereid=4") > 3);
+			Assert.Equal(0, Count(game, "GET", "/api/1.0/Roamers?nativesphereid=5"));
+		}
+	}
+
+	[Fact]
 	public void VisitingAUsersHabitatShowsTheirBanner()
 	{
 		using (Game game = Marina())
