@@ -92,7 +92,7 @@ public class MOFacebookStory : MessageObjectBase
 		// Completion takes only activated messages.
 		MessageManager.MessageActivated (this.messageInfo.ID);
 		MessageManager.MessageCompleted (this.messageInfo.ID);
-		// RemoveSmallMessage calls OnRemoval again while the flag stays set on a listed message.
+		// Complete now, so no longer waiting on its removal.
 		this.isMessageBeingRemoved = false;
 	}
 }
