@@ -97,6 +97,7 @@ public class GUIFamousUserPanel : GUIManagerBase {
     //------------------------------------------------
 	
 	private Rect panelRect;
+	private bool isClosing;
 	
 	private ArrayList famousUserArray;
 	public int userLoadingIndex;
@@ -190,7 +191,7 @@ public class GUIFamousUserPanel : GUIManagerBase {
 					string countryCode = (string)user["countrycode"];
 					
 					if(countryCode != null && countryCode.Length > 0) {
-						if(countryCode.ToLower() != "us" || countryCode.ToLower() != "um") {
+						if(countryCode.ToLower() != "us" && countryCode.ToLower() != "um") {
 							// Flags are loaded from Resources under "flags/" plus the lowercase
 							// code; a code with no matching texture gives null, which falls back
 							// to the default flag when drawn.
@@ -276,6 +277,7 @@ public class GUIFamousUserPanel : GUIManagerBase {
 			FamousUserPanelStarted();
 		}
 		
+		isClosing = false;
 		// Alpha is reset to 0 before the 1-second fade-in so the panel always starts invisible.
 		famousUserPanelFader.alpha = 0;
 		famousUserPanelFader.fadeInTime = 1;
@@ -286,6 +288,7 @@ public class GUIFamousUserPanel : GUIManagerBase {
 	public static void StopDrawingFamousUserPanel() { singleton._StopDrawingFamousUserPanel(); }
 	public void _StopDrawingFamousUserPanel() {	
 		PelranoLog.Ben("FamousUserPanel - STOP");
+		isClosing = true;
 		famousUserPanelFader.alpha = 1;
 		famousUserPanelFader.fadeOutTime = 1;
 		
@@ -426,10 +429,9 @@ public class GUIFamousUserPanel : GUIManagerBase {
 		
 		
 		GUI.BeginGroup(new Rect(controlGroupXPos, controlGroupYPos, controlGroupWidth, controlGroupHeight));
-			if(GUI.Button(new Rect(skipXPos, skipYPos, skipWidth, skipHeight), string.Empty, skipStyle)) {
+			// Skip and Next clicks during the 2-second fade-out are ignored, so the panel stops once.
+			if(GUI.Button(new Rect(skipXPos, skipYPos, skipWidth, skipHeight), string.Empty, skipStyle) && !isClosing) {
 				PelranoLog.Ben("GUIFAMOUSUSER - SKIP THIS PANEL!");
-				// Skip and Next may be clicked more than once during the 2-second fade-out, and
-				// each click starts another stop.
 				StopDrawingFamousUserPanel();
 				Metrics.Report("Tutorial","FamousUserPanel","Skipped");
 			}
@@ -437,7 +439,7 @@ public class GUIFamousUserPanel : GUIManagerBase {
 			// Next becomes active only after at least one follow; until then a label with the
 			// inactive style is drawn.
 			if(isFollowingFamousUser) {
-				if(GUI.Button(new Rect(nextXPos, nextYPos, nextWidth, nextHeight), string.Empty, nextStyle)) {
+				if(GUI.Button(new Rect(nextXPos, nextYPos, nextWidth, nextHeight), string.Empty, nextStyle) && !isClosing) {
 					PelranoLog.Ben("GUIFAMOUSUSER - FOLLOWING USERS!!! NEXT PANEL PLEASE!!");
 					StopDrawingFamousUserPanel();
 					Metrics.Report("Tutorial","FamousUserPanel","Next");

@@ -22,6 +22,7 @@ public class GUIFirstDiveInPrompt : GUIManagerBase
 	public float bgXPos;
 	public float bgYPos;
 	private Rect panelRect;
+	private bool isClosing;
 	
 	private GUIStyle bgStyle;
 	
@@ -115,6 +116,7 @@ public class GUIFirstDiveInPrompt : GUIManagerBase
 				AgentInteractionManager.Singleton.clickValidator.AddArea(new ClickArea(false, 0, panelRect));
 				Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator.ToString());
 
+				isClosing = false;
 				firstDiveInPromptFader.alpha = 0;
 				firstDiveInPromptFader.fadeInTime = 1;
     			GUIMasterManager.Render += DrawFirstDiveInPrompt;
@@ -137,6 +139,7 @@ public class GUIFirstDiveInPrompt : GUIManagerBase
 	public void _StopDrawingFirstDiveInPrompt()
 	{
 			PelranoLog.Ben("FIRST DIVE IN Panel - STOP");
+			isClosing = true;
 			firstDiveInPromptFader.alpha = 1;
 			firstDiveInPromptFader.fadeOutTime = 1;
 			MOElneDexIntro.TutorialLoginStart -= StartDrawingFirstDiveInPrompt;
@@ -216,7 +219,8 @@ public class GUIFirstDiveInPrompt : GUIManagerBase
 			
 			GUI.Label(new Rect(subtitleXPos, subtitleYPos, subtitleWidth, subtitleHeight), subtitleTxt, subtitleStyle);
 			
-			if( GUI.Button(new Rect(guestXPos, guestYPos,guestWidth,guestHeight),"",guestStyle) )
+			// Clicks during the fade-out are ignored, so the first choice is the one acted on, once.
+			if( GUI.Button(new Rect(guestXPos, guestYPos,guestWidth,guestHeight),"",guestStyle) && !isClosing )
 			{
 					PelranoLog.Ben("TUTORIAL GUEST SELECTED");
 					openSignupPanel = false;
@@ -224,7 +228,7 @@ public class GUIFirstDiveInPrompt : GUIManagerBase
 					StopDrawingFirstDiveInPrompt();
 			}
 			
-			if( GUI.Button(new Rect(signupXPos, signupYPos,signupWidth,signupHeight),"",signupStyle) )
+			if( GUI.Button(new Rect(signupXPos, signupYPos,signupWidth,signupHeight),"",signupStyle) && !isClosing )
 			{
 					PelranoLog.Ben("TUTORIAL SIGNUP SELECTED");
 					openSignupPanel = true;
@@ -232,7 +236,7 @@ public class GUIFirstDiveInPrompt : GUIManagerBase
 					StopDrawingFirstDiveInPrompt();
 			}
 			
-			if( GUI.Button(new Rect(loginXPos, loginYPos,loginWidth,loginHeight),"",loginStyle) )
+			if( GUI.Button(new Rect(loginXPos, loginYPos,loginWidth,loginHeight),"",loginStyle) && !isClosing )
 			{
 					PelranoLog.Ben("LOGIN TUTORIAL SELECTED");
 					openSignupPanel = false;

@@ -18,6 +18,7 @@ public class GUIInvitePanel : GUIManagerBase {
   public float defaultPopupHorizontalBuffer;
   
   private Rect panelRect;
+  private bool isClosing;
   private GUIStyle bgStyle;
   
   public bool isInviteSent = false;
@@ -263,6 +264,7 @@ public class GUIInvitePanel : GUIManagerBase {
     // text and a default image when the name or image entry is null.
     rewardData = GUIFloatingPanel.GetInitialRewardData();
     
+    isClosing = false;
     invitePanelFader.alpha = 0f;
     invitePanelFader.fadeInTime = 1f;
     GUIMasterManager.Render += DrawInvitePanel;
@@ -273,6 +275,7 @@ public class GUIInvitePanel : GUIManagerBase {
   public void _StopDrawingInvitePanel() {
     PelranoLog.Ben("INVITE PANEL - STOP");
     
+    isClosing = true;
     invitePanelFader.alpha = 1f;
     invitePanelFader.fadeOutTime = 1f;
     // The 2 second delay outlasts the 1 second fade-out. Teardown happens only afterwards: the
@@ -388,7 +391,7 @@ public class GUIInvitePanel : GUIManagerBase {
     
     // REWARD
     GUI.BeginGroup(new Rect(rewardGroupXPos, rewardGroupYPos, rewardGroupWidth, rewardGroupHeight));
-    GUI.Label(new Rect(rewardNameXPos, rewardNameYPos, rewardNameWidth, rewardNameHeight), rewardData["name"] != null ? (string)rewardData["name"] : "A Unique Species", rewardNameStyle);
+    GUI.Label(new Rect(rewardNameXPos, rewardNameYPos, rewardNameWidth, rewardNameHeight), rewardData != null && rewardData["name"] != null ? (string)rewardData["name"] : "A Unique Species", rewardNameStyle);
     GUI.DrawTexture(new Rect(rewardXPos, rewardYPos, rewardWidth, rewardHeight), rewardData != null && rewardData["variantImg"] != null ? (Texture2D)rewardData["variantImg"] : GUIMasterManager.singleton.defaultFishImage);
     GUI.Label(new Rect(rewardDetailsXPos, rewardDetailsYPos, rewardDetailsWidth, rewardDetailsHeight), rewardDetailsTxt, rewardDetailsStyle);
     GUI.EndGroup();
@@ -430,7 +433,8 @@ public class GUIInvitePanel : GUIManagerBase {
     GUI.BeginGroup(new Rect(controlGroupXPos, controlGroupYPos, controlGroupWidth, controlGroupHeight));
     
     // SKIP STEP BUTTON
-    if (GUI.Button(new Rect(skipXPos, skipYPos, skipWidth, skipHeight), string.Empty, skipStyle)) {
+    // Skip and Next clicks during the fade-out are ignored, so the panel stops once.
+    if (GUI.Button(new Rect(skipXPos, skipYPos, skipWidth, skipHeight), string.Empty, skipStyle) && !isClosing) {
       PelranoLog.Ben("GUIInvitePanel - SKIP THIS PANEL!");
       StopDrawingInvitePanel();
       Metrics.Report(new string[]{"Tutorial", "InvitePanel", "Skipped"});
@@ -438,7 +442,7 @@ public class GUIInvitePanel : GUIManagerBase {
     
     // NEXT STEP BUTTON
     if(isInviteSent) {
-      if (GUI.Button(new Rect(nextXPos, nextYPos, nextWidth, nextHeight), string.Empty, nextStyle)) {
+      if (GUI.Button(new Rect(nextXPos, nextYPos, nextWidth, nextHeight), string.Empty, nextStyle) && !isClosing) {
         PelranoLog.Ben("GUIInvitePanel - DATA ENTERED!!! NEXT PANEL PLEASE!!");
         StopDrawingInvitePanel();
         Metrics.Report(new string[]{"Tutorial", "InvitePanel", "Next"});

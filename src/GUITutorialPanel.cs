@@ -29,6 +29,7 @@ public class GUITutorialPanel : GUIManagerBase
     public int tutorialLength;
     public int tutorialPagesLoaded;
     public bool isTutorialLoaded;
+    private bool isClosing;
     
     public int pageWidth;
     public int pageHeight;
@@ -129,7 +130,7 @@ public class GUITutorialPanel : GUIManagerBase
 		// Matches by the "page" field rather than by arrival order, because the downloads can
 		// finish in any order.
 		foreach(Hashtable tutorial in tutorialContentArray) {
-			if((int)tutorial["page"] == page){
+			if(tutorial["page"] != null && (int)tutorial["page"] == page){
 				PelranoLog.Ben("FOUND CORRECT TUTORIAL PAGE TO UPDATE! = "+ (int)tutorial["page"]);
 				tutorial["content"] = tutorial_img;
 				tutorialPagesLoaded++;
@@ -178,6 +179,7 @@ public class GUITutorialPanel : GUIManagerBase
 		closeYPos = 10f;
 		
 		// Setup fadeIn
+		isClosing = false;
 		tutorialPanelFader.alpha = 0;
 		tutorialPanelFader.fadeInTime = 1f;
 		
@@ -190,6 +192,7 @@ public class GUITutorialPanel : GUIManagerBase
 	public void _StopDrawingTutorial() {
 		PelranoLog.Ben( "GUITUTORIALPANEL - STOP" );
 		// Setup fadeOut
+		isClosing = true;
 		tutorialPanelFader.alpha = 1;
 		tutorialPanelFader.fadeOutTime = 1f;
 		
@@ -215,7 +218,8 @@ public class GUITutorialPanel : GUIManagerBase
 			if(!GUIMasterManager.IsTooltipSetup()) {
 				GUIMasterManager.SetupToolTip(0, panelHeight, panelWidth, "NO HOVER");
 			}
-			if(GUI.Button(new Rect(closeXPos, closeYPos, closeWidth, closeHeight), new GUIContent("","NO HOVER"), closeBtnStyle)) {
+			// Clicks during the fade-out are ignored, so the panel closes once and the page stays in range.
+			if(GUI.Button(new Rect(closeXPos, closeYPos, closeWidth, closeHeight), new GUIContent("","NO HOVER"), closeBtnStyle) && !isClosing) {
 				StopDrawingTutorial();
 			}
 			if(!GUIMasterManager.IsTooltipSetup()) {
@@ -225,7 +229,7 @@ public class GUITutorialPanel : GUIManagerBase
 			GUI.DrawTexture(new Rect(pageXPos, pageYPos, pageWidth, pageHeight), currentTutorialPage);
 			
 			if(currentIndex > 0) {//draw prev
-				if(GUI.Button(new Rect(prevPageXPos, prevPageYPos, prevPageWidth, prevPageHeight), prevPage, GUIStyle.none)) {
+				if(GUI.Button(new Rect(prevPageXPos, prevPageYPos, prevPageWidth, prevPageHeight), prevPage, GUIStyle.none) && !isClosing) {
 					PelranoLog.Ben("PREVIOUS PAGE!");
 					currentIndex--;
 					LoadNewTutorialPage();
@@ -233,7 +237,7 @@ public class GUITutorialPanel : GUIManagerBase
 			}
 			
 			//draw next or go to invite
-			if(GUI.Button(new Rect(nextPageXPos, nextPageYPos, nextPageWidth, nextPageHeight), nextPage, GUIStyle.none)) {
+			if(GUI.Button(new Rect(nextPageXPos, nextPageYPos, nextPageWidth, nextPageHeight), nextPage, GUIStyle.none) && !isClosing) {
 				
 				PelranoLog.Ben("NEXT PAGE!");
 				currentIndex++;

@@ -35,6 +35,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase {
     public float defaultHorizontalBuffer; // default spacing of content uses this.. float is good enough for this
 
     private Rect panelRect;
+    private bool isClosing;
 
     private GUIStyle bgStyle;
 
@@ -232,6 +233,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase {
         AgentInteractionManager.Singleton.clickValidator.AddArea(new ClickArea(false, 0, panelRect)); // can't use GUI.windows
         Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator.ToString());
 
+        isClosing = false;
         updateUserInfoPanelFader.alpha = 0f;
         updateUserInfoPanelFader.fadeInTime = 1f;
 
@@ -252,6 +254,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase {
     public void _StopDrawingUserPanel()
     {
         PelranoLog.Ben("UpdateUserInfoPanel - STOP");
+        isClosing = true;
         updateUserInfoPanelFader.alpha = 1f;
         updateUserInfoPanelFader.fadeOutTime = 1f;
 
@@ -414,7 +417,8 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase {
         //------------------
         //  Skip Btn
         //------------------
-        if (GUI.Button(new Rect(skipXPos, skipYPos, skipWidth, skipHeight), string.Empty, skipStyle))
+        // Skip and Next clicks during the fade-out are ignored, so the panel uploads and stops once.
+        if (GUI.Button(new Rect(skipXPos, skipYPos, skipWidth, skipHeight), string.Empty, skipStyle) && !isClosing)
         {
             PelranoLog.Ben("GUIUpdateUserInfoPanel - SKIP THIS PANEL!");
             // Skip closes the panel without sending any entered text.
@@ -428,7 +432,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase {
         //------------------
         if (isDataEntered)
         {
-            if (GUI.Button(new Rect(nextXPos, nextYPos, nextWidth, nextHeight), string.Empty, nextStyle))
+            if (GUI.Button(new Rect(nextXPos, nextYPos, nextWidth, nextHeight), string.Empty, nextStyle) && !isClosing)
             {
                 PelranoLog.Ben("GUIUpdateUserInfoPanel - DATA ENTERED!!! NEXT PANEL PLEASE!!");
 

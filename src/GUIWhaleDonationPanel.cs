@@ -18,6 +18,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
 	public WhaleDonationPanelDestroyedDelegate WhaleDonationPanelDestroyed;
 
     private bool isDonationSuccessful;
+    private bool isClosing;
 
     public float bgWidth;
     public float bgHeight;
@@ -243,6 +244,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
 
 
         // Each start resets to transparent with a 1 s fade-in.
+        isClosing = false;
         whaleDonationPanelFader.alpha = 0f;
         whaleDonationPanelFader.fadeInTime = 1;
 
@@ -262,13 +264,14 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
     }
 
     /// <summary>
-    /// Fades out over 1 s. The panel keeps drawing and stays clickable until the 2 s timeout
-    /// removes it from Render.
+    /// Fades out over 1 s. The panel keeps drawing until the 2 s timeout removes it from Render,
+    /// and its buttons ignore clicks meanwhile.
     /// </summary>
     public void _StopDrawingPanel()
     {
         PelranoLog.Ben("WHALE DONATION PANEL - STOP");
         JSBridge.UserDonated -= UserDonated;
+        isClosing = true;
         whaleDonationPanelFader.alpha = 1f;
         whaleDonationPanelFader.fadeOutTime = 1f;
 
@@ -316,7 +319,9 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
         //--------------------
         // quit btn
         //--------------------
-        if (GUI.Button(new Rect(quitBtnXPos, quitBtnYPos, quitBtnWidth, quitBtnHeight), quitGUIContent, quitStyle))
+        // Quit and Donate clicks during the fade-out are ignored, so the panel closes once and the
+        // store does not open after it.
+        if (GUI.Button(new Rect(quitBtnXPos, quitBtnYPos, quitBtnWidth, quitBtnHeight), quitGUIContent, quitStyle) && !isClosing)
         {
             // The label is userID-nickname, plus "-guest" for guests, and a null nickname becomes
             // empty. For example, user 42 as a guest with no nickname gives "42--guest".
@@ -387,7 +392,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
         //-----------------------
         // DONATE BTN
         //-----------------------
-        if (GUI.Button(new Rect(donateBtnXPos, donateBtnYPos, donateBtnWidth, donateBtnHeight), donateGUIContent, donateStyle))
+        if (GUI.Button(new Rect(donateBtnXPos, donateBtnYPos, donateBtnWidth, donateBtnHeight), donateGUIContent, donateStyle) && !isClosing)
         {
             // Uses the same label format as the close metric.
             Metrics.Report(new string[3] { "WhaleCinematic", "ClickedDonate", UserManager.MyUser.userID + "-" + 

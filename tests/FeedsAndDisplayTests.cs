@@ -85,8 +85,9 @@ public class FeedsAndDisplayTests
 		{
 			string output = game.Play("until Welcome 2000", "click 480 493", "frames 60", "js ViewWhaleCinematic", "until Save the Oceans 800", "screen",
 				"click Donate", "frames 5", "screen", "click Close", "frames 5",
-				// closing it without owning the whale's habitat travels back to an owned one
-				"click 965 155", "frames 300", "screen",
+				// closing it without owning the whale's habitat travels back to an owned one; quit and
+				// donate clicks during its fade-out are ignored
+				"click 965 155", "frames 5", "click 965 155", "click Donate", "frames 300", "screen",
 				// the page reports a donation while the panel is up: panel and store close, and no second cinematic
 				"js ViewWhaleCinematic", "until Save the Oceans 800", "click Donate", "frames 5", "js UserDonated", "frames 100", "screen");
 			string[] screens = output.Split("> screen");
@@ -95,6 +96,8 @@ public class FeedsAndDisplayTests
 			Assert.Contains("StorePanel js: theStore.ShowDonate();", output);
 			Assert.Contains("\"StorePanel: ", screens[2]);
 			Assert.Contains("Arrived in Coral Reef (1)", screens[2]);
+			Assert.Single(Regex.Matches(screens[2], "QuitDonation"));
+			Assert.DoesNotContain("ShowDonate", screens[2]);
 			Assert.DoesNotContain("\"Save the Oceans", screens[3]);
 			Assert.DoesNotContain("\"Save the Oceans", screens[4]);
 			Assert.DoesNotContain("\"StorePanel: ", screens[4]);
@@ -116,14 +119,15 @@ public class FeedsAndDisplayTests
 			game.Settings["BLU_FORCE_LOGIN_PASSWORD"] = "reef";
 			const string Next = "click 680 582", Previous = "click 600 582";
 			string output = game.Play("until Follow some 2000", "click skip", "until Tell us 300", "frames 30", "click skip", "frames 100", "screen",
-				Next, "frames 2", "screen", Next, "frames 2", "screen", Previous, "frames 2", "screen", Next, "frames 2", Next, "frames 100", "screen");
+				Next, "frames 2", "screen", Next, "frames 2", "screen", Previous, "frames 2", "screen", Next, "frames 2", Next, "frames 2", Next, "frames 100", "screen");
 			string[] screens = output.Split("> screen");
 			Assert.Contains("/unity/img/tutorial-page-1.png", screens[1]);
 			Assert.DoesNotContain("texture=prevPage", screens[1]);
 			Assert.Contains("/unity/img/tutorial-page-2.png", screens[2]);
 			Assert.Contains("/unity/img/tutorial-page-3.png", screens[3]);
 			Assert.Contains("/unity/img/tutorial-page-2.png", screens[4]);
-			// next on the last page closes the pages and the tutorial's invite step opens
+			// next on the last page closes the pages (a second next during the fade is ignored) and the tutorial's invite step opens
+			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("\"Invite your friends\"", screens[5]);
 			Assert.DoesNotContain("tutorial-page", screens[5]);
 		}

@@ -90,17 +90,22 @@ public class HudTests
 			string output = game.Play(Guest.Concat(new[] {
 				"click Signup", "frames 40", "click 780 280", "frames 10",
 				"type Diver", "click 700 300", "type diver@example.com", "click 700 335", "type pw1234", "click 700 370", "type pw1234",
-				"click 805 495", "until Follow some famous 600", "click follow", "frames 5", "click next", "until Tell us about 200",
-				"type I dive a lot", "click 700 470", "type Whales", "click next", "frames 60",
+				// each step's second click, during its fade-out, is ignored
+				"click 805 495", "until Follow some famous 600", "click follow", "frames 5", "click next", "frames 5", "click skip", "until Tell us about 200",
+				"type I dive a lot", "click 700 470", "type Whales", "click next", "frames 5", "click next", "frames 60",
 				"click 935 142", "until Invite your friends 200", "click 770 360", "frames 5",
-				"click 700 265", "type Bob", "click 700 300", "type bob@example.com", "click send", "frames 20", "screen" }).ToArray());
+				"click 700 265", "type Bob", "click 700 300", "type bob@example.com", "click send", "frames 20", "screen",
+				"click next", "frames 5", "click next", "frames 60" }).ToArray());
 			lock (game.Server.Sync)
 			{
 				User diver = game.Server.Users.Single(u => u.Nickname == "Diver");
 				Assert.Contains(game.Server.Follows, f => f.UserId == diver.Id && f.FollowedId == 2002);
 				Assert.Equal(("I dive a lot", "Whales"), (diver.Blurb, diver.LoveOceanBlurb));
 				Assert.Contains(game.Server.Invites, i => i.UserId == diver.Id && i.ToEmail == "bob@example.com");
+				Assert.Single(game.Server.Requests, r => r.Method == "PUT" && r.Body.Contains("love_ocean_blurb"));
 			}
+			foreach (string step in new[] { "Tutorial/UpdateUserInfo/Shown", "CLICK PROMPT - START" })
+				Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, step));
 			// once an invite is sent the tutorial invite's Next is active
 			Assert.Contains("\"Email Sent\"", output.Split("> screen")[1]);
 			Assert.Contains("Button (845,515,100,40) style=next", output.Split("> screen")[1]);

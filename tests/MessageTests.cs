@@ -24,11 +24,13 @@ public class MessageTests
 	{
 		using (var game = new Game())
 		{
-			string[] screens = game.Play("until Welcome 2000", "screen", Guest, "frames 60", "screen").Split("> screen");
+			// a second click during the prompt's fade-out is ignored
+			string[] screens = game.Play("until Welcome 2000", "screen", Guest, "frames 5", Guest, "frames 60", "screen").Split("> screen");
 			Assert.Contains("\"Welcome to elneDex!\" style=txt-title", screens[1]);
 			Assert.Contains("style=guest", screens[1]);
 			Assert.Contains("\"Anonymous\" style=txt-username", screens[2]);   // the HUD is back and the guest explores on
 			Assert.DoesNotContain("style=guest", screens[2]);
+			Assert.Single(screens[1].Split('\n'), l => l.Contains("GUEST CHOSEN"));
 			lock (game.Server.Sync)
 			{
 				User guest = Assert.Single(game.Server.Users, u => u.Guest);
