@@ -44,6 +44,8 @@ public class GUILoginSignupPanel : GUIManagerBase
 
 	private Rect panelRect;
 	
+	private bool isClosing;
+	
 	private GUIStyle bgStyle;
 	
 	public bool isTutorial;
@@ -118,6 +120,7 @@ public class GUILoginSignupPanel : GUIManagerBase
 	public float facebookXPos;
 	public float facebookYPos;
 	public float facebookPopupYPos;
+	private float facebookTutorialYPos;
 	public float facebookWidth;
 	public float facebookHeight;
 
@@ -126,6 +129,7 @@ public class GUILoginSignupPanel : GUIManagerBase
 	public float emailXPos;
 	public float emailYPos;
 	public float emailPopupYPos;
+	private float emailTutorialYPos;
 	public float emailWidth;
 	public float emailHeight;
 
@@ -266,6 +270,8 @@ public class GUILoginSignupPanel : GUIManagerBase
 		
 		facebookStyle = GUISkinRef.FindStyle("facebook");
 		emailStyle = GUISkinRef.FindStyle("email");
+		facebookTutorialYPos = facebookYPos;
+		emailTutorialYPos = emailYPos;
 		
 		loginSignupPanelFader.alpha = 0;
 		
@@ -343,6 +349,7 @@ public class GUILoginSignupPanel : GUIManagerBase
 		AgentInteractionManager.Singleton.clickValidator.AddArea(new ClickArea(false, 0, panelRect));
 		Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator.ToString());
 		
+		this.isClosing = false;
 		loginSignupPanelFader.alpha = 0;
 		loginSignupPanelFader.fadeInTime = 1;
 		GUIMasterManager.Render += this.DrawLoginSignupPanel;
@@ -360,6 +367,7 @@ public class GUILoginSignupPanel : GUIManagerBase
 		// Closing the panel while the email popup is open also removes the popup's render callback
 		// and resets its loading flags, so it does not keep drawing on its own.
 		if (this.isPopupVisible) { this.StopDrawingEmailSignUpPopUp();	}
+		this.isClosing = true;
 		
 		float ft = 0.0f;
 		
@@ -450,13 +458,10 @@ public class GUILoginSignupPanel : GUIManagerBase
 		facebookXPos = this.bgWidth / 4 - this.facebookWidth / 2;
 		emailXPos = this.bgWidth / 4 * 3 - this.emailWidth / 2;
 		
-		// In the tutorial the inspector-set facebookYPos and emailYPos are kept; otherwise they
-		// are replaced by the popup positions.
-		if (!isTutorial)
-		{
-			this.facebookYPos = this.facebookPopupYPos;
-			this.emailYPos = this.emailPopupYPos;
-		}
+		// In the tutorial the inspector-set facebookYPos and emailYPos (kept at Start) are used;
+		// otherwise the popup positions.
+		this.facebookYPos = isTutorial ? this.facebookTutorialYPos : this.facebookPopupYPos;
+		this.emailYPos = isTutorial ? this.emailTutorialYPos : this.emailPopupYPos;
 		
 		subtitleFacebookXPos = 0;
 		subtitleEmailXPos = this.bgWidth / 2;
@@ -606,7 +611,8 @@ public class GUILoginSignupPanel : GUIManagerBase
 		{
 			GUI.Label(new Rect(this.closeMainXPos, this.closeMainYPos, this.closeMainWidth, this.closeMainHeight), string.Empty, closeStyle); // close
 		}
-		else if (GUI.Button(new Rect(this.closeMainXPos, this.closeMainYPos, this.closeMainWidth, this.closeMainHeight), string.Empty, closeStyle)) // close
+		// A close click during the fade-out is ignored, so the panel is torn down once.
+		else if (GUI.Button(new Rect(this.closeMainXPos, this.closeMainYPos, this.closeMainWidth, this.closeMainHeight), string.Empty, closeStyle) && !this.isClosing) // close
 		{
 			// Closing during an active tutorial ends the tutorial, fades the rest of the GUI back
 			// in and raises the exit-early event before the view is closed.

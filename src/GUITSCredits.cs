@@ -41,6 +41,7 @@ public class GUITSCredits : GUIManagerBase {
 	public float timeHoldThankYouText;
 	public float timeHoldTickerAndFacebook;
 	public float timeHoldFacebook;
+	private bool isTickerShown;
 
 	private static Log log = Log.GetLog( typeof(GUITSCredits).FullName );
 	
@@ -79,7 +80,8 @@ public class GUITSCredits : GUIManagerBase {
 		else diveinList.Clear();
 		
 		System.Collections.ArrayList emptyGroup = new System.Collections.ArrayList();
-		// The matrix isn't cleared here, so a call after pages exist adds this page after them.
+		// Pages from an earlier load are dropped, so the placeholders fill pages 0 and 1.
+		facebookAvatarMatrix.Clear();
 		facebookAvatarMatrix.Add(emptyGroup);
 		facebookPageIndex = 0;
 		// parse through fake avatar images and put them in array
@@ -226,7 +228,7 @@ public class GUITSCredits : GUIManagerBase {
 	}
 
 	private void ChangeFacebookPage() {
-		if (facebookAvatarMatrix.Count == 0) return;
+		if (facebookAvatarMatrix.Count == 0 || !isTickerShown) return;
 		PelranoLog.Ben("TSCREDITS - CHANGING FACEBOOK PAGE");
 		facebookFader.alpha = 0;
 		facebookFader.fadeInTime = 0.8f;
@@ -236,7 +238,8 @@ public class GUITSCredits : GUIManagerBase {
 		TimingManager.setTimeout(timeHoldFacebook-1, () => {
 			facebookFader.fadeOutTime = 0.8f;
 		});
-		// This timer keeps rescheduling after the ticker ends; only an empty matrix stops it.
+		// This timer reschedules itself while the ticker shows; an empty matrix or the ticker's end
+		// stops it.
 		TimingManager.setTimeout(timeHoldFacebook, ChangeFacebookPage);
 	}
 	
@@ -247,11 +250,13 @@ public class GUITSCredits : GUIManagerBase {
 		GUIMasterManager.Render += new RenderDelegate(DrawFacebook);
 		globalFader.fadeInTime = 1.0f;
 		facebookPageIndex = -1;
+		isTickerShown = true;
 		ChangeFacebookPage();
 		TimingManager.setTimeout(timeHoldTickerAndFacebook-1, () => {
 			globalFader.fadeOutTime = 0.8f;
 		});
 		TimingManager.setTimeout(timeHoldTickerAndFacebook, () => {
+			isTickerShown = false;
 			GUIMasterManager.Render -= new RenderDelegate(DrawTicker);
 			GUIMasterManager.Render -= new RenderDelegate(DrawFacebook);
 		});
