@@ -979,6 +979,7 @@ public class GUILoginSignupPanel : GUIManagerBase
 				
 				PelranoLog.Ben("UpdateUserInfoPanel - STOP");
 				
+				this.isClosing = true;
 				loginSignupPanelFader.alpha = 1;
 				loginSignupPanelFader.fadeOutTime = 1;
 				
@@ -1063,6 +1064,7 @@ public class GUILoginSignupPanel : GUIManagerBase
 				
 				PelranoLog.Ben("UpdateUserInfoPanel - STOP");
 				
+				this.isClosing = true;
 				loginSignupPanelFader.alpha = 1;
 				loginSignupPanelFader.fadeOutTime = 1;
 				
