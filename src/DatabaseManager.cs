@@ -360,7 +360,7 @@ public class DatabaseManager
 					// metadata is used.
 					if (metadataObj == null && version_obj != null && version_obj.list.Count > 0)
 					{
-						metadataObj = ((JSONObject)version_obj.list[0]).GetField("metadata");
+						metadataObj = version_obj.list[0].GetField("metadata");
 					}
 					JSONObject versionFiles = (metadataObj == null) ? null : metadataObj.GetField("files");
 					
@@ -555,7 +555,7 @@ public class DatabaseManager
 					JSONObject metadataObj = version_obj.GetField("metadata");
 					if (metadataObj == null && version_obj.list.Count > 0 && version_obj.list[0] != null)
 					{
-						metadataObj = ((JSONObject)version_obj.list[0]).GetField("metadata");
+						metadataObj = version_obj.list[0].GetField("metadata");
 					}
 					if (metadataObj != null) {
 						JSONObject versionFiles = metadataObj.GetField("files");
@@ -747,9 +747,9 @@ public class DatabaseManager
 	
 	public static bool IsItemObjectLocalForVariant( int variant_id, bool load_object_too )
 	{
-		// Despite its name, wasNotFound is true when the entry exists but its object is not
-		// loaded; the else branch handles a variant with no entry at all.
-		bool wasNotFound = false;
+		// foundWithoutObject is true when the entry exists but its object is not loaded; the else
+		// branch handles a variant with no entry at all.
+		bool foundWithoutObject = false;
 		
 		foreach (ItemData it in itemData)
 		{
@@ -760,14 +760,14 @@ public class DatabaseManager
 				{
 					return true;
 				}
-				wasNotFound = true;
+				foundWithoutObject = true;
 			}
 		}
 		
 		// act on load_object_too if you need to
 		if (load_object_too)
 		{
-			if (wasNotFound)
+			if (foundWithoutObject)
 			{
 				GetOrLoadItemObject( variant_id );
 			}
@@ -1214,10 +1214,9 @@ public class DatabaseManager
 				}
 				clickData.countryCode = JSONObject.Lookup(badge, "countrycode" );
 				clickData.username = "elneDex";
-				string temp = JSONObject.Lookup(badge, "created" );
 				// Keeps characters 5 to 9 of the timestamp, the month and day of a "YYYY-MM-DD
 				// ..." string. A shorter string throws.
-				clickData.dateTime = temp.Substring(0,10);
+				clickData.dateTime = JSONObject.Lookup(badge, "created" ).Substring(0,10);
 				clickData.dateTime = clickData.dateTime.Substring(5,5);
 				
 				foundOwnedItem.clickHistoryDataArray.Add(clickData);
@@ -2289,7 +2288,7 @@ public class DatabaseManager
 	{
 		if (playlist_index >= 0 && playlist_index < playlists.Count)
 		{
-			PlaylistData pd = (PlaylistData)playlists[playlist_index];
+			PlaylistData pd = playlists[playlist_index];
 			foreach (PlaylistItemData pid in pd.playlistItems)
 			{
 				if (pid != null && pid.variantID == variant_id)
