@@ -67,7 +67,7 @@ public class MakersManager
         JSONObject users = json.GetField( "users" );
         if ( users.list.Count > 0 )
         {
-		    JSONObject user_json = ( JSONObject )users.list[ 0 ];
+		    JSONObject user_json = users.list[ 0 ];
 		    
 		    UserManager.ParseUserData( user, user_json, false );
 		    if ( makerList == null )

@@ -91,15 +91,15 @@ public class PanelManager
 
         foreach (Panel panel in panels.Values)
         {
-            WebBrowserView browser = (WebBrowserView)panel.view;
+            WebBrowserView browser = panel.view;
             if (browser.linkToPersonalPanelWidth)
             {
                 int panelVertOffset = browser.baseOffset + browser.headerHeight;
                 // Sizes only change when the width differs from half the screen, so a height-only
                 // change does not resize.
-                if (browser.Width != (int)(CameraManager.ScreenWidth / 2))
+                if (browser.Width != CameraManager.ScreenWidth / 2)
                 {
-                    browser.Width = (int)(CameraManager.ScreenWidth / 2);
+                    browser.Width = CameraManager.ScreenWidth / 2;
 
                     // 720p
                     if (browser.linkToPersonalPanelHeight && CameraManager.ScreenHeight >= 1024)
