@@ -35,7 +35,7 @@ public class JSBridge
         UWKView uwkview = sender as UWKView;
         foreach ( Panel panel in panels.Values )
         {
-            if ( !panel.view.View.Valid || ( UWKView )panel.view.View == uwkview )
+            if ( !panel.view.View.Valid || panel.view.View == uwkview )
                 continue;
 
             panel.view.View.EvaluateJavaScript( javascript, new UWK.CommandProcessEventHandler( HandleResult ) );
@@ -177,7 +177,7 @@ public class JSBridge
     {
         log.Trace( "Got View Whale Cinematic" );
 		GUIStateManager.forceCinematic = true;
-		GUIStateManager.TravelToSphere( 15 );
+		GUIStateManager.TravelToSphere( DatabaseManager.JALAPAGOS_SPHERE_ID );
     }
     
 	
@@ -336,7 +336,7 @@ public class JSBridge
     
     public static void OnUserDonated( object sender, UWK.BridgeEventArgs args )
     {
-        if (UserDonated != null && SphereManager.GetCurrentSphere() == 15)
+        if (UserDonated != null && SphereManager.GetCurrentSphere() == DatabaseManager.JALAPAGOS_SPHERE_ID)
         {
             PelranoLog.Ben( "JSBRIDGE - USER DONATED - SUCCESS!!!" );
             PelranoLog.Ben( "JSBRIDGE - USER DONATED - SUCCESS!!!" );
@@ -347,10 +347,10 @@ public class JSBridge
             PelranoLog.Ben( "JSBRIDGE - USER DONATED - WHALE CINEMATIC CALLBACK FAILED!!!" );
             PelranoLog.Ben( "JSBRIDGE - USER DONATED - WHALE CINEMATIC CALLBACK FAILED!!!" );
             GUIStateManager.forceCinematic = true;
-            SphereDataManager.SetOwned( 15 );
-            GUIStateManager.TravelToSphere( 15 );
+            SphereDataManager.SetOwned( DatabaseManager.JALAPAGOS_SPHERE_ID );
+            GUIStateManager.TravelToSphere( DatabaseManager.JALAPAGOS_SPHERE_ID );
             
-            ExecuteJavascript( " if ( typeof( elneDex ) != 'undefined' && elneDex ) { elneDex.SpherePurchased.Raise( " + 15 + " ); }", sender );
+            ExecuteJavascript( " if ( typeof( elneDex ) != 'undefined' && elneDex ) { elneDex.SpherePurchased.Raise( " + DatabaseManager.JALAPAGOS_SPHERE_ID + " ); }", sender );
         }
     }
 
