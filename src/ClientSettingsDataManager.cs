@@ -22,15 +22,14 @@ public class ClientSettingsDataManager
     /// </summary>
     public static void InitData()
     {
-        var request = new HTTP.Request("get", NetworkManager.GetAPIURL("clientsettings", null));
-        request.Send( ( HTTP.Request request1 ) =>
+        new HTTP.Request("get", NetworkManager.GetAPIURL("clientsettings", null)).Send( ( HTTP.Request request ) =>
         {
-            if (NetworkManager.Singleton.NetworkError(request1, false))
+            if (NetworkManager.Singleton.NetworkError(request, false))
             {
                 return;
             }
 
-            Hashtable parsed = request1.response.Object;
+            Hashtable parsed = request.response.Object;
 
             if (parsed == null)
             {

@@ -968,8 +968,7 @@ public class NetworkManager : MonoBehaviour
 					SphereManager.DownloadGround(id_being_cached);
 				}
 			} else {
-				var aObject = SphereDataManager.GetMainAsset(id_being_cached);
-				if (aObject != null) {
+				if (SphereDataManager.GetMainAsset(id_being_cached) != null) {
 					id_being_cached = 0;
 				}
 			}
@@ -1393,9 +1392,8 @@ public class NetworkManager : MonoBehaviour
 	void CritterLoadFinished(AssetBundle asset_bundle, System.Object arg1, System.Object arg2, System.Object arg3)
 	{
 		if (asset_bundle != null) {
-			var a1 = (int)arg1;
-			var mainAsset = asset_bundle.mainAsset;
-			DatabaseManager.AddItemObjectData(a1, mainAsset, asset_bundle);
+			var variantId = (int)arg1;
+			DatabaseManager.AddItemObjectData(variantId, asset_bundle.mainAsset, asset_bundle);
 		}		
 	}
 	

@@ -36,9 +36,8 @@ public class SyncManager : MonoBehaviour
 		var url = NetworkManager.GetAPIURL("user") + "/" + user_id + "/Owned/Variant/" + owned_id;
 		var formDataDict = new Hashtable();
 		formDataDict.Add("ownedMomentAt", "now");
-		var request = new HTTP.Request("put", url, formDataDict);
-		request.Send((request_) => {
-			if(NetworkManager.Singleton.NetworkError(request_, false))
+		new HTTP.Request("put", url, formDataDict).Send((request) => {
+			if(NetworkManager.Singleton.NetworkError(request, false))
 			{
 				log.Error("Error marking owned critters ownership moment.");
 				return;
@@ -120,9 +119,8 @@ public class SyncManager : MonoBehaviour
 		string url = NetworkManager.Singleton.api.baseURL + "/api/user/uploadavatar";
 		WWWForm form = new WWWForm();
 		form.AddBinaryData("avatar", fileData);
-		var request = new HTTP.Request("post", url, form);
-		request.Send((request_) => {
-			if(NetworkManager.Singleton.NetworkError(request_, false))
+		new HTTP.Request("post", url, form).Send((request) => {
+			if(NetworkManager.Singleton.NetworkError(request, false))
 			{
 				log.Error("Error uploading user avatar to s3.");
 				Destroy(tex);
