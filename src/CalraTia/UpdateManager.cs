@@ -360,8 +360,8 @@ public class UpdateManager : PelranoBehavior
             for (int i = 0; comparisonComplete && i < versions.Count; i++) {
                 Hashtable vht = (Hashtable)versions[i];
 
-                string j = (string)vht["version"];
-                if (j == assignedVersion) {
+                string version = (string)vht["version"];
+                if (version == assignedVersion) {
                     foundMatchingVersion = true;
                 }
 
@@ -370,7 +370,7 @@ public class UpdateManager : PelranoBehavior
                 }
 
                 bool versionRequired = (bool)vht["required"];
-                bool myVersionMatchesAssigned = (myVersion == j);
+                bool myVersionMatchesAssigned = (myVersion == version);
 
                 ArrayList builds = (ArrayList)vht["builds"];
                 if (builds == null) {
@@ -479,7 +479,7 @@ public class UpdateManager : PelranoBehavior
 
 
         string userPersistentPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-        string installerURL = versionCheckResult.installURL.Split('/').Last();
+        string installerFileName = versionCheckResult.installURL.Split('/').Last();
         string newCacheFolder = System.IO.Path.Combine(userPersistentPath, "elneDexCache");
         
         if (!Directory.Exists(newCacheFolder))
@@ -488,7 +488,7 @@ public class UpdateManager : PelranoBehavior
         }
        
 
-        newCacheFolder = System.IO.Path.Combine(newCacheFolder, installerURL);
+        newCacheFolder = System.IO.Path.Combine(newCacheFolder, installerFileName);
 
         Object[] list = {result, newCacheFolder};
         wc.DownloadFileCompleted += new AsyncCompletedEventHandler(Completed);
