@@ -18,12 +18,10 @@ public class SimFeedListener : SingletonBehaviour<SimFeedListener> {
 	}
 	
 	/// <summary>
-	/// This throws if feeds has no "Sim" entry. It returns null only if the entry itself is null,
-	/// and callers then skip posting.
+	/// Returns null when feeds has no "Sim" entry, and callers then skip posting.
 	/// </summary>
 	Feed GetSimFeed() {
-		Feed feed = (Feed) FeedsManager.Instance.feeds["Sim"];
-		return feed;
+		return (Feed) FeedsManager.Instance.feeds["Sim"];
 	}
 	
 	// delegate used to broadcast a message once we've fetched user info

@@ -1,4 +1,4 @@
 /// <summary>
-/// Receives the user's new points total, not the change.
+/// Receives the points just awarded, or 0 when the total has been refreshed from the server.
 /// </summary>
-public delegate void UserPointsUpdatedDelegate(int new_points);
+public delegate void UserPointsUpdatedDelegate(int added_points);
