@@ -78,7 +78,7 @@ public class GUIStateManager {
                 CloseLoginSignupView();
             }
 
-            // added for login from photos page
+            // a login started from the photo panel keeps that panel open
             if (holdPhotoPanelOpenForLogin == false || isPhotoPanelVisible == false || isLargeWebviewVisible == true)
             {
                 CloseFloatingPanel();
@@ -439,7 +439,7 @@ public class GUIStateManager {
             {
                 GUIComingSoon.StopDrawingFrame();
             }
-            else if (sphere_id == 15)
+            else if (sphere_id == DatabaseManager.JALAPAGOS_SPHERE_ID)
             {
                 // The cinematic plays when sphere 15 isn't owned, or when forceCinematic was set.
                 if (!SphereDataManager.GetOwned(sphere_id) || forceCinematic)

@@ -115,7 +115,7 @@ public class GUITravelWidget : GUIManagerBase
 				} else {//LOCKED WORLDS
 					if(GUI.Button(new Rect(xPos, yPos, GUITravelWidget.travelWidth, GUITravelWidget.travelHeight), obj.tooltipContent, travelLockedStyle)) {
 						// Sphere 15 opens the donate store instead of the per-sphere store item.
-						if(obj.ID == 15) {
+						if(obj.ID == DatabaseManager.JALAPAGOS_SPHERE_ID) {
 							GUIStateManager.OpenStoreToDonate();
 						} else {
 							GUIStateManager.OpenStoreToSphereItem(obj.ID);
@@ -175,9 +175,9 @@ public class GUITravelWidget : GUIManagerBase
 		foreach(SphereData sphere in SphereDataManager.sphereData){
     		Texture2D new_img;
     		string new_tooltip = "";
-    		bool new_order = true;
+    		bool addToGrid = true;
     		TravelButtonData obj = new TravelButtonData();
-    		// A case sets new_order to false to leave its sphere out of the grid. Sphere 3 and any
+    		// A case sets addToGrid to false to leave its sphere out of the grid. Sphere 3 and any
     		// unknown ID are skipped this way.
     		switch(sphere.sphereID){
     		    case 1:
@@ -191,7 +191,7 @@ public class GUITravelWidget : GUIManagerBase
 				case 3:
     		        new_img = coralReefImg; //open_water thumb
     		        new_tooltip = "Open Water";
-					new_order = false;
+					addToGrid = false;
     		        break;
     		    case 4:
     		        new_img = cliffImg;
@@ -232,11 +232,11 @@ public class GUITravelWidget : GUIManagerBase
     		    default:
     		        new_img = coralReefImg;
     		        DebugDisplay.AddDebugText("ERROR ADDING SPHERE BUTTON ID= " + sphere.sphereID);
-    		        new_order = false;
+    		        addToGrid = false;
     		        break;
     		}
     		
-    		if(new_order){
+    		if(addToGrid){
         		obj.ID = sphere.sphereID;
 				obj.name = sphere.name;
         		obj.buttonImg = new_img;
@@ -273,10 +273,10 @@ public class GUITravelWidget : GUIManagerBase
 	public static void UpdateTravelButtonArrayOnTravel(int sphere_id) {
 		foreach(TravelButtonData obj in singleton.travelButtonDataArray) {
 			if(obj.ID == sphere_id) {
-				if(obj.ID == 15) {//BLUE WHALE
+				if(obj.ID == DatabaseManager.JALAPAGOS_SPHERE_ID) {//BLUE WHALE
 					// Sphere 15 can be visited without being owned. In that case it stays unowned
 					// and is not counted.
-					if(!UserManager.MyUser.OwnsSphere(15) && !obj.isOwned) {
+					if(!UserManager.MyUser.OwnsSphere(DatabaseManager.JALAPAGOS_SPHERE_ID) && !obj.isOwned) {
 						//NOT OWNED BUT DO TRAVEL TO THIS WORLD
 						obj.isOwned = false;
 					} else if(!obj.isOwned) {
