@@ -713,8 +713,7 @@ public class GUIFloatingPanel : GUIManagerBase
 				// variantImg and are drawn with rewardVariantDefaultImg.
 				break;
 			}
-			Texture2D temp = imageBundleRequest.texture;
-			inviteReward["variantImg"] = temp;
+			inviteReward["variantImg"] = imageBundleRequest.texture;
 			PelranoLog.Ben("inviteReward TEXTURE PROPERLY SET = "+fileName);
 		}
 	}
@@ -966,12 +965,12 @@ public class GUIFloatingPanel : GUIManagerBase
 				if(inviteMessage != string.Empty && emailTxt != string.Empty && nameTxt != string.Empty && nameTxt != nameDefaultTxt && emailTxt != emailDefaultTxt)
 				{
 					// send email to the specified email address through the API
-					Hashtable inearestfriendData = new Hashtable();
-					inearestfriendData["toemail"] = emailTxt;
-					inearestfriendData["toname"] = nameTxt;
-					inearestfriendData["message"] = inviteMessage;
-					inearestfriendData["sendemail"] = true;
-					HTTP.Request sendInviteRequest = new HTTP.Request("post", NetworkManager.Singleton.api.baseURL + UserManager.MyUser.urls["invite"], inearestfriendData);
+					Hashtable inviteData = new Hashtable();
+					inviteData["toemail"] = emailTxt;
+					inviteData["toname"] = nameTxt;
+					inviteData["message"] = inviteMessage;
+					inviteData["sendemail"] = true;
+					HTTP.Request sendInviteRequest = new HTTP.Request("post", NetworkManager.Singleton.api.baseURL + UserManager.MyUser.urls["invite"], inviteData);
 					sendInviteRequest.Send(delegate(HTTP.Request request)
 					{
 						if (NetworkManager.Singleton.NetworkError(request, false))
