@@ -30,8 +30,8 @@ public class GUIFeedPanel : GUIManagerBase
 		
 		float feedWidth;
 		/// <summary>
-		/// Static initializers run in textual order, so this reads btnHeight before line 49 sets it
-		/// and gets 0, not 40.
+		/// Static initializers run in textual order, so this reads btnHeight before its declaration
+		/// below sets it and gets 0, not 40.
 		/// </summary>
 		static float feedHeight = btnHeight;
 		public float feedXPos;
@@ -342,11 +342,11 @@ public class GUIFeedPanel : GUIManagerBase
 				int my_top_feed_id = masterFeedID;
 				if ( message.ContainsKey( "MyFeedID" ) == false )
 				{
-						message.Add( "MyFeedID" , (int) my_top_feed_id );	
+						message.Add( "MyFeedID" , my_top_feed_id );	
 				}
 				else
 				{
-						message[ "MyFeedID" ] = (int) my_top_feed_id;	
+						message[ "MyFeedID" ] = my_top_feed_id;	
 				}
 				
 				if ( message["FeedTxt"] == null )
@@ -464,12 +464,10 @@ public class GUIFeedPanel : GUIManagerBase
 									Hashtable m = feedMessages[ 0 ];
 									m["CountryFlag"] = null;
 									if (m["Image"] != null) {
-											Texture2D image = (Texture2D) m["Image"];
-											Destroy(image);
+											Destroy((Texture2D) m["Image"]);
 									}
 									if (m["AvatarImg"] != null) {
-											Texture2D avatarImage = (Texture2D) m["AvatarImg"];
-											Destroy(avatarImage);
+											Destroy((Texture2D) m["AvatarImg"]);
 									}
 									// Any avatar still coming in for this message or an older one
 									// is thrown away.
