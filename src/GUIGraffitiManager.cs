@@ -380,10 +380,10 @@ public class GUIGraffitiManager : GUIManagerBase
 
 	void Start ()
 	{
-		// Adding 0 makes the division float.
+		// Both sizes are ints, so the ratio is whole: 1024x768 and 1920x1080 both give 1.
 		float screen_ratio = (0 + CameraManager.ScreenWidth)/CameraManager.ScreenHeight;
-		// Stretches x by the ratio of the 4:3 native aspect to the screen aspect; at 16:9 that is
-		// 1.3333 / 1.7778 = 0.75, added onto the current scale.
+		// Stretches x by the 4:3 native aspect over that ratio (1.3333 / 1 at both sizes above),
+		// added onto the current scale.
 		transform.localScale += (new UnityEngine.Vector3((nativeRatio / screen_ratio), 1, 1));
 		
 		// Layout scale against a base width of 1280; 1920 wide gives 1.5.
@@ -3313,18 +3313,18 @@ public class GUIGraffitiManager : GUIManagerBase
 	
 	void DrawMigrationFrame()
 	{
-		float migration2XWidth = CameraManager.ScreenWidth/2 - sphereInfoAreaWidth/2;
-		float migration2YHeight = 30;
+		float migrationTopXWidth = CameraManager.ScreenWidth/2 - sphereInfoAreaWidth/2;
+		float migrationTopYHeight = 30;
 		
-		float migration2TRXOrigin = CameraManager.ScreenLeft + CameraManager.ScreenWidth - migration2XWidth;
+		float migrationTopRightXOrigin = CameraManager.ScreenLeft + CameraManager.ScreenWidth - migrationTopXWidth;
 		
 		GUI.DrawTexture(new UnityEngine.Rect(CameraManager.ScreenLeft, CameraManager.ScreenVOffset, CameraManager.ScreenWidth, CameraManager.ScreenHeight), migrationFrame);
 		
 		GUI.DrawTexture(new UnityEngine.Rect(CameraManager.ScreenLeft, CameraManager.ScreenVOffset,
-			migration2XWidth, migration2YHeight), migrationFrameTopLeft);
+			migrationTopXWidth, migrationTopYHeight), migrationFrameTopLeft);
 		
-		GUI.DrawTexture(new UnityEngine.Rect(migration2TRXOrigin, CameraManager.ScreenVOffset,
-			migration2XWidth, migration2YHeight), migrationFrameTopRight);
+		GUI.DrawTexture(new UnityEngine.Rect(migrationTopRightXOrigin, CameraManager.ScreenVOffset,
+			migrationTopXWidth, migrationTopYHeight), migrationFrameTopRight);
 	}
 	
 	///////////////
@@ -3811,7 +3811,7 @@ public class GUIGraffitiManager : GUIManagerBase
 		
 		bool closeAndActivatePanel = false;
 		
-		DestinationButtonData emptyDestinationButton = new DestinationButtonData();
+		DestinationButtonData selectedDestination = new DestinationButtonData();
 		
 		GUI.BeginGroup(new UnityEngine.Rect(sendTravelXOrigin, CameraManager.ScreenVOffset + sendTravelYOrigin - GUIMasterManager.GetMenuHeight(),
 			sendTravelXSize, sendTravelYSize));
@@ -3841,7 +3841,7 @@ public class GUIGraffitiManager : GUIManagerBase
 				if( GUI.Button( new UnityEngine.Rect( destinationXOrigin, destinationYOrigin, destinationButtonXSize, destinationButtonYSize ),
 					new GUIContent( string.Empty, "NO HOVER" ), buttonStyle ))
 				{
-					emptyDestinationButton = destinationData;
+					selectedDestination = destinationData;
 					closeAndActivatePanel = true;
 					break;
 				}
@@ -3893,9 +3893,9 @@ public class GUIGraffitiManager : GUIManagerBase
 		
 		if (closeAndActivatePanel)
 		{
-			if (emptyDestinationButton.isOwned)
+			if (selectedDestination.isOwned)
 			{
-				GUIStateManager.TravelToSphere(emptyDestinationButton.ID);
+				GUIStateManager.TravelToSphere(selectedDestination.ID);
 				CloseDestinationSelectionPanel();
 			}
 			
@@ -4271,18 +4271,18 @@ public class GUIGraffitiManager : GUIManagerBase
 
 	void AutoNamePurchasedFish()
 	{
-		string dat_default_txt = string.Empty;
+		string default_name = string.Empty;
 		
 		if (UserManager.MyUser.nickname.Length > 5)
 		{
-			dat_default_txt = UserManager.MyUser.nickname.Substring(0, 5) + "'s Fish";
+			default_name = UserManager.MyUser.nickname.Substring(0, 5) + "'s Fish";
 		}
 		else
 		{
-			dat_default_txt = UserManager.MyUser.nickname + "'s Fish";
+			default_name = UserManager.MyUser.nickname + "'s Fish";
 		}
 		
-		DatabaseManager.NameOwnedItem(variantChosenToNameOwnedID, dat_default_txt);
+		DatabaseManager.NameOwnedItem(variantChosenToNameOwnedID, default_name);
 		
 		singleton.isInAgentOwnershipMode = true;
 			
