@@ -99,12 +99,11 @@ public class GUITSCredits : GUIManagerBase {
 					break;
 				}
 				// set up new row
-				System.Collections.Hashtable fauxDiveIn2 = new System.Collections.Hashtable();
-				fauxDiveIn2.Add("iconImg", fakeAvatar);
-				System.Collections.ArrayList emptyGroup2 = new System.Collections.ArrayList();
-				facebookAvatarMatrix.Add(emptyGroup2);
+				System.Collections.Hashtable fauxDiveIn = new System.Collections.Hashtable();
+				fauxDiveIn.Add("iconImg", fakeAvatar);
+				facebookAvatarMatrix.Add(new System.Collections.ArrayList());
 				facebookPageIndex++;
-				facebookAvatarMatrix[facebookPageIndex].Add(fauxDiveIn2);
+				facebookAvatarMatrix[facebookPageIndex].Add(fauxDiveIn);
 			}
 		}
 		facebookPageIndex = 0;
@@ -282,7 +281,7 @@ public class GUITSCredits : GUIManagerBase {
 		PelranoLog.Ben("TSCredits - LOAD USER DATA DIVE IN URL = " + url);
 
 		HTTP.Request request = new HTTP.Request("get", url );
-		request.Send((HTTP.Request test) => {
+		request.Send((HTTP.Request r) => {
 			// Network errors and bad JSON leave the avatar pages unbuilt.
 			if( NetworkManager.Singleton.NetworkError(request,false) ) return;
 						
@@ -310,8 +309,7 @@ public class GUITSCredits : GUIManagerBase {
 		}
 		// start a brand new list
 		facebookAvatarMatrix.Clear();
-		System.Collections.ArrayList emptyGroup = new System.Collections.ArrayList();
-		facebookAvatarMatrix.Add(emptyGroup);
+		facebookAvatarMatrix.Add(new System.Collections.ArrayList());
 		facebookPageIndex = 0;
 		// split the divein list into pages
 		foreach(System.Collections.Hashtable diveIn in diveinList) {
@@ -327,8 +325,7 @@ public class GUITSCredits : GUIManagerBase {
 				facebookAvatarMatrix[facebookPageIndex].Add(diveIn);
 			} else {
 				// set up new row
-				System.Collections.ArrayList emptyGroup2 = new System.Collections.ArrayList();
-				facebookAvatarMatrix.Add(emptyGroup2);
+				facebookAvatarMatrix.Add(new System.Collections.ArrayList());
 				facebookPageIndex++;
 				facebookAvatarMatrix[facebookPageIndex].Add(diveIn);
 				PelranoLog.Ben("TSCredit - ADD REAL NEW PAGE! = " + facebookPageIndex);
@@ -350,12 +347,11 @@ public class GUITSCredits : GUIManagerBase {
 						return;
 					}
 					// set up new row
-					System.Collections.ArrayList emptyGroup2 = new System.Collections.ArrayList();
-					facebookAvatarMatrix.Add(emptyGroup2);
+					facebookAvatarMatrix.Add(new System.Collections.ArrayList());
 					facebookPageIndex++;
-					System.Collections.Hashtable fauxDiveIn2 = new System.Collections.Hashtable();
-					fauxDiveIn2.Add("iconImg", fakeAvatar);
-					facebookAvatarMatrix[facebookPageIndex].Add(fauxDiveIn2);
+					System.Collections.Hashtable fauxDiveIn = new System.Collections.Hashtable();
+					fauxDiveIn.Add("iconImg", fakeAvatar);
+					facebookAvatarMatrix[facebookPageIndex].Add(fauxDiveIn);
 					PelranoLog.Ben("TSCredit - ADD FAKE NEW PAGE! = " + facebookPageIndex);
 				}
 			}
