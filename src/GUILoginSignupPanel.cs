@@ -811,8 +811,7 @@ public class GUILoginSignupPanel : GUIManagerBase
 		ht.Add("email", this.textboxEmailNewMessage);
 		ht.Add("password", this.textboxPasswordNewMessage);
 		
-		HTTP.Request c = new HTTP.Request("put", NetworkManager.GetAPIURL("user", UserManager.MyUser.urls), ht);
-		c.Send((request) => {
+		new HTTP.Request("put", NetworkManager.GetAPIURL("user", UserManager.MyUser.urls), ht).Send((request) => {
 			if (NetworkManager.Singleton.NetworkError(request, false))
 			{
 				PelranoLog.Ben("EMAIL SIGNUP - NETWORK ERROR DETECTED!!!");
@@ -892,8 +891,7 @@ public class GUILoginSignupPanel : GUIManagerBase
 		ht.Add("email", this.textboxEmailNewMessage);
 		ht.Add("password", this.textboxPasswordNewMessage);
 		
-		HTTP.Request c = new HTTP.Request("post", NetworkManager.GetAPIURL("session", null), ht);
-		c.Send((request) => {
+		new HTTP.Request("post", NetworkManager.GetAPIURL("session", null), ht).Send((request) => {
 			if (NetworkManager.Singleton.NetworkError(request, false))
 			{
 				PelranoLog.Ben("EMAIL LOGIN - NETWORK ERROR DETECTED!!!");

@@ -258,7 +258,6 @@ public class GUITutorialPanel : GUIManagerBase
 	private void LoadNewTutorialPage() {
 		// Relies on currentIndex being in range and on the page's content already being
 		// downloaded.
-		Hashtable tmp = (Hashtable)tutorialContentArray[currentIndex];
-		currentTutorialPage = (Texture2D)tmp["content"];
+		currentTutorialPage = (Texture2D)((Hashtable)tutorialContentArray[currentIndex])["content"];
 	}
 }

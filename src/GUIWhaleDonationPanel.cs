@@ -225,8 +225,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
 
         // Height is measured from the current title text and truncated to whole pixels, so
         // donationTitleTxt must be set before the panel starts.
-        Vector2 x = donationTitleStyle.CalcSize(new GUIContent(donationTitleTxt));
-        donationTitleHeight = (int)x.y;
+        donationTitleHeight = (int)donationTitleStyle.CalcSize(new GUIContent(donationTitleTxt)).y;
 
         //---------
         // DONATION DESCRIPTION
