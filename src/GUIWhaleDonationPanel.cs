@@ -329,7 +329,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
 
             // Without sphere 15, closing travels to the first owned sphere, or to the previous
             // sphere when that id is 0 or less. Owners only get the GUI faded back in.
-            if (!UserManager.MyUser.OwnsSphere(15))
+            if (!UserManager.MyUser.OwnsSphere(DatabaseManager.JALAPAGOS_SPHERE_ID))
             {
                 PelranoLog.Ben("WHALE DONATION - QUIT - USER DIDNT DONATE :( :(");
 
