@@ -456,7 +456,7 @@ public class GUIInvitePanel : GUIManagerBase {
     GUI.EndGroup();
     
     // Focus is requested only once after the flag is set, so the player can move focus freely
-    // afterwards. "email" is the control name that DrawPopUp assigns to its email field.
+    // afterwards. "email" is the control name that DrawPopUp assigns to its email label.
     if(firstFrameRender) {
       firstFrameRender = false;
       GUI.FocusControl("email");
@@ -544,8 +544,8 @@ public class GUIInvitePanel : GUIManagerBase {
         if (GUI.Button(new Rect(sendXPos, sendYPos, sendWidth, sendHeight), string.Empty, sendStyle)) {
           // Whether validation passes or fails, isErrorLogged is set, so the next frame shows the
           // message view in place of the form. On failure that view shows the text
-          // IsSignUpDataValid wrote.
-          if(IsSignUpDataValid()) {
+          // IsInviteDataValid wrote.
+          if(IsInviteDataValid()) {
             isSendingEmailInvite = true;
           
             Hashtable table = new Hashtable();
@@ -610,7 +610,7 @@ public class GUIInvitePanel : GUIManagerBase {
     GUI.EndGroup();
     GUI.EndGroup();
   }
-  private bool IsSignUpDataValid() {
+  private bool IsInviteDataValid() {
     // Validation compares the edited fields against the configured defaults, so the send is
     // refused unless the player has changed both the name and the email. A field the player
     // cleared to empty still passes this test, because empty differs from the default.
