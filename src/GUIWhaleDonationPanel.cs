@@ -225,8 +225,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
 
         // Height is measured from the current title text and truncated to whole pixels, so
         // donationTitleTxt must be set before the panel starts.
-        Vector2 x = donationTitleStyle.CalcSize(new GUIContent(donationTitleTxt));
-        donationTitleHeight = (int)x.y;
+        donationTitleHeight = (int)donationTitleStyle.CalcSize(new GUIContent(donationTitleTxt)).y;
 
         //---------
         // DONATION DESCRIPTION
@@ -330,7 +329,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase {
 
             // Without sphere 15, closing travels to the first owned sphere, or to the previous
             // sphere when that id is 0 or less. Owners only get the GUI faded back in.
-            if (!UserManager.MyUser.OwnsSphere(15))
+            if (!UserManager.MyUser.OwnsSphere(DatabaseManager.JALAPAGOS_SPHERE_ID))
             {
                 PelranoLog.Ben("WHALE DONATION - QUIT - USER DIDNT DONATE :( :(");
 
