@@ -121,10 +121,10 @@ public class MessageManager : MonoBehaviour {
 				}
 			}
 						
-			foreach( MessageInfo message2 in completableMessageList )
+			foreach( MessageInfo completableMessage in completableMessageList )
 			{
-				log.Trace("REMOVE MESSAGE FROM AVAILABLE ARRAY -" + message2.Title ); 
-				Singleton.availableMessageArray.Remove( message2 );
+				log.Trace("REMOVE MESSAGE FROM AVAILABLE ARRAY -" + completableMessage.Title ); 
+				Singleton.availableMessageArray.Remove( completableMessage );
 			}
 
 			Singleton.modifyingAvailableMessageArray	 = false;
@@ -1075,7 +1075,7 @@ public class MessageManager : MonoBehaviour {
 	{
 		while( missionProgressAPICalls.Count > 0 )
 		{
-			MissionProgressAPIData api_data = (MissionProgressAPIData)missionProgressAPICalls[0];
+			MissionProgressAPIData api_data = missionProgressAPICalls[0];
 			// The head entry is marked active so CompleteMessageServerCall stops updating it while
 			// its request is in flight.
 			api_data.active = true;
