@@ -356,21 +356,21 @@ public class MOUniqueRoamerArrival : MessageObjectBase
 		description_height = MessageInfo.Height - description_y_origin - btnHeight - 20f;
 		PelranoLog.Ben ("MOUniqueRoamerArrival - Load message success");
 
-		string status = null;
+		string imageURL = null;
 		// The variant ID comes from the message metadata. Its image URL template is filled with a
 		// 140x140 size by replacing "%s".
 		variantID = JSONObject.LookupInt (messageInfo.Metadata, "variantid");
 		PelranoLog.Ben ("MOUniqueRoamerArrival - VARIANT TO VIEW!" + variantID);
 		ItemData item = DatabaseManager.GetItemDataForVariant (variantID);
-		// If no item is found, status stays null and the default image is used.
+		// If no item is found, imageURL stays null and the default image is used.
 		if (item != null) {
 			PelranoLog.Ben ("MOUniqueRoamerArrival - VARIANT IMAGE URL = " + item.variantImageURL);
-			status = item.variantImageURL.Replace ("%s", "140x140");
+			imageURL = item.variantImageURL.Replace ("%s", "140x140");
 		}
 
-		if (status != null && status != string.Empty) {
-			PelranoLog.Ben ("MOUniqueRoamerArrival - FINAL IMAGE URL = " + status);
-			NetworkManager.Singleton.LoadTextureObjectFromBaseAssets (status, new Texture2DReceivedFunc (this.ReleasedFishImageLoaded));
+		if (imageURL != null && imageURL != string.Empty) {
+			PelranoLog.Ben ("MOUniqueRoamerArrival - FINAL IMAGE URL = " + imageURL);
+			NetworkManager.Singleton.LoadTextureObjectFromBaseAssets (imageURL, new Texture2DReceivedFunc (this.ReleasedFishImageLoaded));
 		} else {
 			log.Trace ("MOUniqueRoamerArrival - VARIANT IMAGE URL IS NULLLLLL");
 			// The default image takes the same path as a downloaded one, so the message loads on
@@ -494,9 +494,9 @@ public class MOWorldOceanDay : MessageObjectBase
 	private GUIStyle titleStyle;
 	private GUIStyle closeStyle;
 
-	private GUIContent noHoverContent1;
-	private GUIContent noHoverContent2;
-	private GUIContent noHoverContent3;
+	private GUIContent borderContent;
+	private GUIContent travelContent;
+	private GUIContent notnowContent;
 	private GUIContent closeContent;
 
 	private bool userTraveledToWhale;
@@ -541,9 +541,9 @@ public class MOWorldOceanDay : MessageObjectBase
 		titleStyle = GUIGraffitiManager.Singleton.GUIMessageSkinRef.FindStyle ("txt-title");
 		closeStyle = GUIGraffitiManager.Singleton.GUIMessageSkinRef.FindStyle ("close");
 
-		noHoverContent1 = new GUIContent (string.Empty, "NO HOVER");
-		noHoverContent2 = new GUIContent (string.Empty, "NO HOVER");
-		noHoverContent3 = new GUIContent (string.Empty, "NO HOVER");
+		borderContent = new GUIContent (string.Empty, "NO HOVER");
+		travelContent = new GUIContent (string.Empty, "NO HOVER");
+		notnowContent = new GUIContent (string.Empty, "NO HOVER");
 		closeContent = new GUIContent (string.Empty, "NO HOVER");
 
 		NetworkManager.Singleton.LoadTextureObject (url, new Texture2DReceivedFunc (this.MessageTextureLoaded));
@@ -631,7 +631,7 @@ public class MOWorldOceanDay : MessageObjectBase
 		}
 
 		// Sphere 15 is unlocked locally whichever button closed the message.
-		GUITravelWidget.LocalUnlockSphere (15);	
+		GUITravelWidget.LocalUnlockSphere (DatabaseManager.JALAPAGOS_SPHERE_ID);	
 
 		base.OnRemoval ();
 	}
@@ -640,7 +640,7 @@ public class MOWorldOceanDay : MessageObjectBase
 	{
 		GUI.BeginGroup(new Rect(this.messageInfo.XPos, this.messageInfo.YPos, this.messageInfo.Width, this.messageInfo.Height));
 
-		GUI.Label( new Rect(0, 0, this.messageInfo.Width, this.messageInfo.Height), noHoverContent1, borderStyle);
+		GUI.Label( new Rect(0, 0, this.messageInfo.Width, this.messageInfo.Height), borderContent, borderStyle);
 		if( !GUIMasterManager.IsTooltipSetup() ) {
 			GUIMasterManager.SetupToolTip(0, 0 + this.messageInfo.Height, this.messageInfo.Width, "NO HOVER");
 		}
@@ -649,13 +649,13 @@ public class MOWorldOceanDay : MessageObjectBase
 		GUI.Label( new Rect( iconXPos, iconYPos, iconWidth, iconHeight), icon);
 		GUI.Label(new Rect(descriptionXPos, descriptionYPos, descriptionWidth, descriptionHeight), this.messageInfo.Description, descriptionStyle);
 
-		if ( GUI.Button( new Rect(travel_btn_xorigin, buttonYOrigin, buttonWidth, buttonHeight), noHoverContent2, travelStyle))
+		if ( GUI.Button( new Rect(travel_btn_xorigin, buttonYOrigin, buttonWidth, buttonHeight), travelContent, travelStyle))
 		{
 			// Travel is only requested when the user is not already at sphere 15. Without this,
 			// userTraveledToWhale stays false and the reminder still appears.
-			if( SphereManager.GetCurrentSphere() != 15 ){
+			if( SphereManager.GetCurrentSphere() != DatabaseManager.JALAPAGOS_SPHERE_ID ){
 				GUIStateManager.forceCinematic = true;
-				GUIStateManager.TravelToSphere( 15 );
+				GUIStateManager.TravelToSphere( DatabaseManager.JALAPAGOS_SPHERE_ID );
 				userTraveledToWhale = true;
 			}
 			OnClick ();
