@@ -143,8 +143,7 @@ public class SideMessageManager : MonoBehaviour
           continue;
         }
         
-        Texture2D temp = imageBundleRequest.texture;
-        msg ["iconImg"] = temp;
+        msg ["iconImg"] = imageBundleRequest.texture;
       }
       AllMessagesLoaded();
       
@@ -230,9 +229,7 @@ public class SideMessageManager : MonoBehaviour
 
           // Requires the template text to be a string; "[n]" is replaced by the credit amount,
           // e.g. "You got [n]" with 50 gives "You got 50".
-          string tempstr =(string)msg_data["text"];
-
-          msg_data["text"] = tempstr.Replace("[n]", credits.ToString());
+          msg_data["text"] = ((string)msg_data["text"]).Replace("[n]", credits.ToString());
 
             Singleton.uniqueMessageID++;
 
@@ -259,9 +256,7 @@ public class SideMessageManager : MonoBehaviour
       msg_data.Add("xpos", null);
 
 
-      string tempstr =(string)msg_data["text"];
-
-      msg_data["text"] = tempstr.Replace("[n]", zone_name);
+      msg_data["text"] = ((string)msg_data["text"]).Replace("[n]", zone_name);
 
       Singleton.uniqueMessageID++;
       
@@ -287,9 +282,7 @@ public class SideMessageManager : MonoBehaviour
       msg_data.Add("xpos", null);
       
       
-      string tempstr =(string)msg_data["text"];
-      
-      msg_data["text"] = tempstr.Replace("[n]", points.ToString());
+      msg_data["text"] = ((string)msg_data["text"]).Replace("[n]", points.ToString());
       
       Singleton.uniqueMessageID++;
       
@@ -344,9 +337,7 @@ public class SideMessageManager : MonoBehaviour
       msg_data.Add("remove", false);
       msg_data.Add("xpos", null); 
       
-      string tempstr = (string)msg_data ["text"];
-      string new_str = tempstr.Replace ("[n]", connection_count.ToString());
-      msg_data ["text"] = new_str;
+      msg_data ["text"] = ((string)msg_data ["text"]).Replace ("[n]", connection_count.ToString());
       
       
       Singleton.uniqueMessageID++;
@@ -397,9 +388,7 @@ public class SideMessageManager : MonoBehaviour
         if(message_type == (string)msg["type"])
         {
           PelranoLog.Ben ("SIDE MESSAGE FOUND - RETURN DATA - " + message_type);
-          Hashtable temp = new Hashtable(msg);
-
-          return temp;
+          return new Hashtable(msg);
         }
           
       }
@@ -556,12 +545,12 @@ public class SideMessageManager : MonoBehaviour
 
     // The body is covered by two invisible buttons: a top strip that leaves room for the close
     // button, and the full-width area below it.
-    bool cb = false;
+    bool clicked = false;
     if (GUI.Button (new Rect (0, 
                               0, 
                               (float)(sideMsgObjWidth - sideMsgCloseBtnWidth), 
                               (float)sideMsgCloseBtnHeight), new GUIContent("", "NO HOVER"), GUIStyle.none)) {
-        cb = true;
+        clicked = true;
     }
     // set tooltip
     if (!GUIMasterManager.IsTooltipSetup())
@@ -571,7 +560,7 @@ public class SideMessageManager : MonoBehaviour
                               (float)sideMsgCloseBtnHeight, 
                               (float)sideMsgObjWidth, 
                               (float)(sideMsgObjHeight - sideMsgCloseBtnHeight)), new GUIContent("", "NO HOVER"), GUIStyle.none)) {
-        cb = true;
+        clicked = true;
     }
     // set tooltip
     if (!GUIMasterManager.IsTooltipSetup())
@@ -579,7 +568,7 @@ public class SideMessageManager : MonoBehaviour
 
 
     // STEP 1 - DETECT IF USER CLICKED ON THE OBJECT
-    if(cb && !(bool)side_msg["remove"])
+    if(clicked && !(bool)side_msg["remove"])
     {
       PelranoLog.Ben ("SIDEMESSAGE - EXECUTE ACTION BRAVO");
       
