@@ -193,8 +193,7 @@ public class InfoPanelMessageManager : MonoBehaviour {
 		    continue;
 		  }
 		 
-		  Texture2D temp = imageBundleRequest.texture;
-		  msg["iconImg"] = temp;
+		  msg["iconImg"] = imageBundleRequest.texture;
 		
 		} 
 		AllMessagesLoaded();
@@ -209,8 +208,8 @@ public class InfoPanelMessageManager : MonoBehaviour {
     
     public static void SocialVariantTag() {
     	PelranoLog.Ben("INFO PANEL SIDE MSG - USER TAGGED OWNED FISH");
-    	Hashtable oldMessageData = Singleton.GetBasicMessageData("socialtag");
-    	if (oldMessageData == null) {
+    	Hashtable messageData = Singleton.GetBasicMessageData("socialtag");
+    	if (messageData == null) {
     		UnityEngine.Debug.LogWarning("COULD NOT FIND SOCIAL TAGGED SIDEMESSAGE DATA");
     		return;
     	}
@@ -218,33 +217,32 @@ public class InfoPanelMessageManager : MonoBehaviour {
 		// Hashtable.Add throws on a duplicate key. This is fine only while the server template has
 		// no "id", "remove", "xpos" or "setToRemove" keys, because each call works on a fresh
 		// copy.
-		oldMessageData.Add("id",Singleton.uniqueMessageID);
-    	oldMessageData.Add("remove",false);
-    	oldMessageData.Add("xpos",0);
-    	oldMessageData.Add("setToRemove",false);
+		messageData.Add("id",Singleton.uniqueMessageID);
+    	messageData.Add("remove",false);
+    	messageData.Add("xpos",0);
+    	messageData.Add("setToRemove",false);
     	
     	Singleton.uniqueMessageID++;
-		Singleton.futureSideMessageArray.Add(oldMessageData);
+		Singleton.futureSideMessageArray.Add(messageData);
     }
     
     public static void PointsReward(int points) {
-    	Hashtable oldMessageData = Singleton.GetBasicMessageData("pointsreward");
-    	if (oldMessageData == null) {
+    	Hashtable messageData = Singleton.GetBasicMessageData("pointsreward");
+    	if (messageData == null) {
     		UnityEngine.Debug.LogWarning("COULD NOT FIND SOCIAL TAGGED SIDEMESSAGE DATA");
     		return;
     	}
     	
-		oldMessageData.Add("id",Singleton.uniqueMessageID);
-    	oldMessageData.Add("remove",false);
-    	oldMessageData.Add("xpos",0);
-    	oldMessageData.Add("setToRemove",false);
-    	string txt = (string)oldMessageData["text"];
+		messageData.Add("id",Singleton.uniqueMessageID);
+    	messageData.Add("remove",false);
+    	messageData.Add("xpos",0);
+    	messageData.Add("setToRemove",false);
     	// "[n]" in the template text is replaced with the points. For example, "+[n] points" with
     	// 25 gives "+25 points".
-    	oldMessageData["text"] = txt.Replace("[n]",points.ToString());
+    	messageData["text"] = ((string)messageData["text"]).Replace("[n]",points.ToString());
     	     	
     	Singleton.uniqueMessageID++;
-		Singleton.futureSideMessageArray.Add(oldMessageData);
+		Singleton.futureSideMessageArray.Add(messageData);
     }
 
     private Hashtable GetBasicMessageData(string message_type) {
@@ -255,11 +253,11 @@ public class InfoPanelMessageManager : MonoBehaviour {
     		return null;
     	}
     	PelranoLog.Ben("sideMessageList COUNT - " + sideMessageList.Count);
-    	foreach (Hashtable kvp in sideMessageList) {
-    		if (message_type == (string)kvp["type"]) {
+    	foreach (Hashtable msg in sideMessageList) {
+    		if (message_type == (string)msg["type"]) {
     			// A shallow copy, so adding keys does not change the cached template. The first
     			// entry of a matching type wins.
-    			return new Hashtable(kvp);
+    			return new Hashtable(msg);
     		}
     	}
     	
@@ -440,8 +438,8 @@ public class InfoPanelMessageManager : MonoBehaviour {
 				
 				// Travel to sphere 15 is skipped when it is the current or loading sphere.
 				// Otherwise it forces a cinematic first.
-				if (sphereToTravelTo == 15) {
-					if (SphereManager.GetCurrentSphere() == 15 || SphereManager.GetLoadingSphere() == 15) {
+				if (sphereToTravelTo == DatabaseManager.JALAPAGOS_SPHERE_ID) {
+					if (SphereManager.GetCurrentSphere() == DatabaseManager.JALAPAGOS_SPHERE_ID || SphereManager.GetLoadingSphere() == DatabaseManager.JALAPAGOS_SPHERE_ID) {
 						okToTravel = false;
 					} else {
 						GUIStateManager.forceCinematic = true;
