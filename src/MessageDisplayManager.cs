@@ -199,7 +199,7 @@ public class MessageDisplayManager
 		}
 	}
 	
-	public static float GetEventStreamObjectAlpha()
+	public static float GetCurrentMessageAlpha()
 	{
 		return messageCurrentAlpha;
 	}
@@ -259,8 +259,7 @@ public class MessageDisplayManager
 				while (MessageDisplayManager.activeUserMessageArray.Remove (MessageDisplayManager.currentUserMessageObject)) {
 					PelranoLog.Ben ("USERMESSAGEMANAGER - REMOVE MESSAGE++");
 				}
-				MessageObjectBase completedMessage = MessageDisplayManager.currentUserMessageObject;
-				MessageDisplayManager.completedUserMessageArray.Add (completedMessage);
+				MessageDisplayManager.completedUserMessageArray.Add (MessageDisplayManager.currentUserMessageObject);
 				currentUserMessageObject = null;
 				messageIsFadedOut = false;
 				isCurrentUserMessageReady = false;
