@@ -409,12 +409,12 @@ public class SphereDataManager
 			return SphereManager.GetCurrentSphere();
 		
 		List<int> notTraveledToIDs = new List<int>();
-		foreach(int session_id in UserManager.MyUser.OwnedSphereIds)
+		foreach(int sphere_id in UserManager.MyUser.OwnedSphereIds)
 		{
-			// Sphere 15 is never chosen for auto travel.
-			if(session_id == 15)
+			// The whale sphere is never chosen for auto travel.
+			if(sphere_id == DatabaseManager.JALAPAGOS_SPHERE_ID)
 				continue;
-			SphereData result = GetData(session_id);
+			SphereData result = GetData(sphere_id);
 
 			// An owned ID missing from sphereData (GetData returns null) is skipped.
 			if(result != null && !result.traveledTo)
@@ -423,14 +423,14 @@ public class SphereDataManager
 		
 		if(notTraveledToIDs.Count <= 0)
 		{
-			//Reset all sessionIDs since we obviously have traveled to them all!!!
+			//Reset all sphere IDs since we obviously have traveled to them all!!!
 			ResetTraveledTo(false);
-			foreach(int session_id in UserManager.MyUser.OwnedSphereIds)
+			foreach(int sphere_id in UserManager.MyUser.OwnedSphereIds)
 			{
-				if(session_id == 15 || GetData(session_id) == null)
+				if(sphere_id == DatabaseManager.JALAPAGOS_SPHERE_ID || GetData(sphere_id) == null)
 					continue;
 			
-				notTraveledToIDs.Add(session_id);
+				notTraveledToIDs.Add(sphere_id);
 			}
 		}
 		
@@ -595,8 +595,8 @@ public class SphereDataManager
 		{
 			if(result.sphereID == sphere_id)
 			{
-				// Sphere 5 shows its bare name without the geo-location prefix.
-				if(result.sphereID == 5) //GALLERY BASE SET IS EQUAL TO OCEAN(Coral Reef)
+				// The gallery base shows its bare name without the geo-location prefix.
+				if(result.sphereID == galleryBaseSphereID) //GALLERY BASE SET IS EQUAL TO OCEAN(Coral Reef)
 					result_name = result.name;
 				else
 					result_name = result.geoLocation + ": " + result.name;
@@ -918,11 +918,11 @@ public class SphereDataManager
 			
 			// Server sends whole percents; 25 becomes 0.25.
 			float tempVal = (int)dataHash["roamerpercentage"];
-			data.nonNativePercentage = (float)(tempVal/100.0f); //convert percentage to per... as a float value
+			data.nonNativePercentage = tempVal/100.0f; //convert percentage to per... as a float value
 			tempVal = (int)dataHash["ownednativepercent"];
-			data.ownedNativePercentage = (float)(tempVal/100.0f);
+			data.ownedNativePercentage = tempVal/100.0f;
 			tempVal = (int)dataHash["ownednonnativepercent"];
-			data.ownedNonNativePercentage = (float)(tempVal/100.0f);
+			data.ownedNonNativePercentage = tempVal/100.0f;
 			
 			data.isTrueBlu = (bool)dataHash["trueblu"];
 			
