@@ -302,8 +302,7 @@ public class SphereManager
 			
 			// If we have one, download it.
 			if (bundle_url != null) {
-				string url2 = NetworkManager.Singleton.api.baseAssetURL + bundle_url;
-				NetworkManager.Singleton.LoadBundle(url2, 2, 66, true, DownloadGroundFinished, sphere_id_to_load, handler, null);
+				NetworkManager.Singleton.LoadBundle(NetworkManager.Singleton.api.baseAssetURL + bundle_url, 2, 66, true, DownloadGroundFinished, sphere_id_to_load, handler, null);
 				log.Trace("Starting actual sphere download :: " + sphere_id_to_load);
 			} else {
 				log.Error("No Sphere URL for sphere_id " + sphere_id_to_load);
@@ -378,7 +377,7 @@ public class SphereManager
     }
 
     static private void LoadReefAudioBundles() {
-        LoadSingleAudioTrack("Reef_Ambient.unity3d", PelranoAudioTracks.Reef_Ambient, PelranoAudioTrackLogic.Ambient, 1, 1);
+        LoadSingleAudioTrack("Reef_Ambient.unity3d", PelranoAudioTracks.Reef_Ambient, PelranoAudioTrackLogic.Ambient, 1, (int)SphereName.CoralReef);
     }
 
     static private void LoadOpenAudioBundles() {
@@ -389,79 +388,79 @@ public class SphereManager
     }
 
     static private void LoadCliffAudioBundles() {
-        LoadSingleAudioTrack("Cliff_Ambient.unity3d", PelranoAudioTracks.Cliff_Ambient, PelranoAudioTrackLogic.Ambient, 2, 4);
+        LoadSingleAudioTrack("Cliff_Ambient.unity3d", PelranoAudioTracks.Cliff_Ambient, PelranoAudioTrackLogic.Ambient, 2, (int)SphereName.Cliff);
     }
 
     static private void LoadMyGalleryAudioBundles() {
-        LoadSingleAudioTrack("my-gallery-ambient.unity3d", PelranoAudioTracks.MyGallery_Ambient, PelranoAudioTrackLogic.Ambient, 2, 5);
+        LoadSingleAudioTrack("my-gallery-ambient.unity3d", PelranoAudioTracks.MyGallery_Ambient, PelranoAudioTrackLogic.Ambient, 2, (int)SphereName.MyGallery);
     }
 
     static private void LoadProchloroAudioBundles() {
-        LoadSingleAudioTrack("prochloro-ambient.unity3d", PelranoAudioTracks.Prochloro_Ambient, PelranoAudioTrackLogic.Ambient, 2, 16);
+        LoadSingleAudioTrack("prochloro-ambient.unity3d", PelranoAudioTracks.Prochloro_Ambient, PelranoAudioTrackLogic.Ambient, 2, (int)SphereName.Prochloro);
     }
         
     static private void LoadKelpAudioBundles() {
-        LoadSingleAudioTrack("kelp-ambient.unity3d", PelranoAudioTracks.Kelp_Ambient, PelranoAudioTrackLogic.Ambient, 2, 10);
+        LoadSingleAudioTrack("kelp-ambient.unity3d", PelranoAudioTracks.Kelp_Ambient, PelranoAudioTrackLogic.Ambient, 2, (int)SphereName.ScrippsKelp);
     }
 
     static private void LoadBlueWhaleAudioBundles() {
-        LoadSingleAudioTrack("blu-whale-ambient.unity3d", PelranoAudioTracks.BlueWhale_Ambient, PelranoAudioTrackLogic.Ambient, 3, 15);
+        LoadSingleAudioTrack("blu-whale-ambient.unity3d", PelranoAudioTracks.BlueWhale_Ambient, PelranoAudioTrackLogic.Ambient, 3, (int)SphereName.GlobalWhale);
     }
 
     static private void LoadGardenAudioBundles() {
-        LoadSingleAudioTrack("garden-ambient.unity3d", PelranoAudioTracks.Garden_Ambient, PelranoAudioTrackLogic.Ambient, 3, 6);
+        LoadSingleAudioTrack("garden-ambient.unity3d", PelranoAudioTracks.Garden_Ambient, PelranoAudioTrackLogic.Ambient, 3, (int)SphereName.CoralGarden);
     }
 
     static private void LoadDarkDepthsAudioBundles() {
-        LoadSingleAudioTrack("dark-depths-ambient.unity3d", PelranoAudioTracks.DarkDepths_Ambient, PelranoAudioTrackLogic.Ambient, 3, 7);
+        LoadSingleAudioTrack("dark-depths-ambient.unity3d", PelranoAudioTracks.DarkDepths_Ambient, PelranoAudioTrackLogic.Ambient, 3, (int)SphereName.TheDeep);
     }
 	
 	static private void LoadSeychellesAudioBundles() {
-        LoadSingleAudioTrack("seychelles-ambient.unity3d", PelranoAudioTracks.Seychelles_Ambient, PelranoAudioTrackLogic.Ambient, 2, 9);
+        LoadSingleAudioTrack("seychelles-ambient.unity3d", PelranoAudioTracks.Seychelles_Ambient, PelranoAudioTrackLogic.Ambient, 2, (int)SphereName.OuterSeychelles);
     }
 
     static private void LoadSandyAudioBundles() {
-        LoadSingleAudioTrack("Sandy_Ambient.unity3d", PelranoAudioTracks.Sandy_Ambient, PelranoAudioTrackLogic.Ambient, 1, 2);
-        LoadSingleAudioTrack("Sandy_Light.unity3d", PelranoAudioTracks.Sandy_Light, PelranoAudioTrackLogic.Light, 1, 2);
-        LoadSingleAudioTrack("Sandy_Depth.unity3d", PelranoAudioTracks.Sandy_DeepWater, PelranoAudioTrackLogic.DeepWater, 1, 2);
-        LoadSingleAudioTrack("Sandy_Reef.unity3d", PelranoAudioTracks.Sandy_Reef, PelranoAudioTrackLogic.Reef, 1, 2);
-        LoadSingleAudioTrack("Sandy_Predator.unity3d", PelranoAudioTracks.Sandy_Predator, PelranoAudioTrackLogic.Predator, 1, 2);
+        LoadSingleAudioTrack("Sandy_Ambient.unity3d", PelranoAudioTracks.Sandy_Ambient, PelranoAudioTrackLogic.Ambient, 1, (int)SphereName.SandyBottom);
+        LoadSingleAudioTrack("Sandy_Light.unity3d", PelranoAudioTracks.Sandy_Light, PelranoAudioTrackLogic.Light, 1, (int)SphereName.SandyBottom);
+        LoadSingleAudioTrack("Sandy_Depth.unity3d", PelranoAudioTracks.Sandy_DeepWater, PelranoAudioTrackLogic.DeepWater, 1, (int)SphereName.SandyBottom);
+        LoadSingleAudioTrack("Sandy_Reef.unity3d", PelranoAudioTracks.Sandy_Reef, PelranoAudioTrackLogic.Reef, 1, (int)SphereName.SandyBottom);
+        LoadSingleAudioTrack("Sandy_Predator.unity3d", PelranoAudioTracks.Sandy_Predator, PelranoAudioTrackLogic.Predator, 1, (int)SphereName.SandyBottom);
     }
 
     static public void LoadCurrentLevelAudioBundles() {
 		// Any id of 1 or less, including 0 before the first load, gets the reef ambient. Ids 3 and
 		// 8 share the open-water set, and ids without a branch load no sphere audio.
-		if (currentSphereID <= 1) {
+		if (currentSphereID <= (int)SphereName.CoralReef) {
             LoadReefAudioBundles();
         }
-		else if (currentSphereID == 2) {
+		else if (currentSphereID == (int)SphereName.SandyBottom) {
             LoadSandyAudioBundles();
         }
-        else if (currentSphereID == 3 || currentSphereID == 8) {
+        else if (currentSphereID == (int)SphereName.OpenWater || currentSphereID == (int)SphereName.KermadecTrench) {
             LoadOpenAudioBundles();
         }
-        else if (currentSphereID == 4) {
+        else if (currentSphereID == (int)SphereName.Cliff) {
             LoadCliffAudioBundles();
         }
-        else if (currentSphereID == 5) {
+        else if (currentSphereID == (int)SphereName.MyGallery) {
             LoadMyGalleryAudioBundles();
         }
-        else if (currentSphereID == 6) {
+        else if (currentSphereID == (int)SphereName.CoralGarden) {
             LoadGardenAudioBundles();
         }
-        else if (currentSphereID == 7) {
+        else if (currentSphereID == (int)SphereName.TheDeep) {
             LoadDarkDepthsAudioBundles();
         }
-		else if (currentSphereID == 9) {
+		else if (currentSphereID == (int)SphereName.OuterSeychelles) {
             LoadSeychellesAudioBundles();
         }
-		else if (currentSphereID == 10) {
+		else if (currentSphereID == (int)SphereName.ScrippsKelp) {
             LoadKelpAudioBundles();
         }
-		else if (currentSphereID == 15) {
+		else if (currentSphereID == (int)SphereName.GlobalWhale) {
             LoadBlueWhaleAudioBundles();
         }
-		else if (currentSphereID == 16) {
+		else if (currentSphereID == (int)SphereName.Prochloro) {
             LoadProchloroAudioBundles();
         }
     }
