@@ -388,9 +388,8 @@ public class WaldoManager : MonoBehaviour
             my_long = 360f + my_long;
         }
 
-        float deg_per_zone = 360f / (float)blueWhaleData.numberOfZones;
-        float count = my_long / deg_per_zone + 1f;
-        blueWhaleData.myZone = (int)count;
+        float deg_per_zone = 360f / blueWhaleData.numberOfZones;
+        blueWhaleData.myZone = (int)(my_long / deg_per_zone + 1f);
 
         // Polls the whale's zone every 30 seconds. A network error retries on the next poll; an
         // unparseable reply ends tracking.
@@ -1133,8 +1132,7 @@ public class WaldoManager : MonoBehaviour
             if ((num_system_waldos + num_non_native_visitors) < max_non_native && !CameraManager.IsInIntroCamMode() && !GUIMasterManager.IsCameraFadeActive() && 
                 !SphereManager.IsLoadingSphere() && !CameraManager.IsInTravelCamera())
             {
-                int variant_id = -1;
-                variant_id = DatabaseManager.GetRandomNonNativeVariant();
+                int variant_id = DatabaseManager.GetRandomNonNativeVariant();
                 if (variant_id != -1)
                 {
                     AddAWaldo(variant_id, -1, null);
