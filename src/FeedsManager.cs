@@ -108,8 +108,8 @@ public class FeedsManager : SingletonBehaviour<FeedsManager> {
                 }
             }
             // The trim runs every frame for every feed, including Sim, whatever the poll state.
-            if (feed.messages.Count > 100) {
-                feed.messages.RemoveRange(100, feed.messages.Count-100);
+            if (feed.messages.Count > Constants.MaxMessages) {
+                feed.messages.RemoveRange(Constants.MaxMessages, feed.messages.Count-Constants.MaxMessages);
             }
         }
     }
